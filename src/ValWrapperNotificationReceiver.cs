@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Implementers receive the same wrapper instance on both addition and removal.
+/// </summary>
+public interface ValWrapperNotificationReceiver
+{
+	void WrapperAdded(ValWrapper wrapper);
+	void WrapperRemoved(ValWrapper wrapper);
+}
