@@ -34,11 +34,11 @@ public partial class MiniMicroAPI : MonoBehaviour {
 
                 return new Intrinsic.Result(new ValWrapper(op), false);
             }
-            else if (partialResult.result.content is UnityWebRequestAsyncOperation)
+            else if (((ValWrapper)partialResult.result).content is UnityWebRequestAsyncOperation)
             {
                 return WebRequestHelper(partialResult);
             }
-            else if(partialResult.result.content is AudioLoader)
+            else if(((ValWrapper)partialResult.result).content is AudioLoader)
             {
                 return ContinueAsyncSoundLoader(partialResult);
             }
@@ -221,7 +221,7 @@ public partial class MiniMicroAPI : MonoBehaviour {
     }
     static Intrinsic.Result ContinueAsyncSoundLoader(Intrinsic.Result partialResult)
     {
-        var audioLoader = partialResult.result.content as AudioLoader;
+        var audioLoader = ((ValWrapper)partialResult.result).content as AudioLoader;
         // Returning the same partial result keeps the script waiting; the sound map is built only
         // once loading is done.
         if (!audioLoader.IsLoadingDone)
@@ -239,7 +239,7 @@ public partial class MiniMicroAPI : MonoBehaviour {
     }
     static Intrinsic.Result WebRequestHelper(Intrinsic.Result partialResult)
     {
-        UnityWebRequestAsyncOperation op = partialResult.result.content as UnityWebRequestAsyncOperation;
+        UnityWebRequestAsyncOperation op = ((ValWrapper)partialResult.result).content as UnityWebRequestAsyncOperation;
 
         // Errors are checked before isDone, so a failed request ends the call with the error text
         // even if the operation has not been marked done; an unfinished request hands back the

@@ -74,8 +74,8 @@ public partial class MiniMicroAPI : MonoBehaviour
 		init.AddParam("self");
 		init.AddParam("duration", ValNumber.one);
 		init.AddParam("freq", 440);
-		init.AddParam("envelope", null);
-		init.AddParam("waveform", null);
+		init.AddParam("envelope", (Value)null);
+		init.AddParam("waveform", (Value)null);
 		init.code = (context,partialResult) => {
 			var self = context.GetVar("self") as ValMap;
 			if (self == null) throw new RuntimeException("sound object required for .init");

@@ -1,0 +1,12 @@
+// Skeleton: declarations only, filled in by later work.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Miniscript;
+
+public class Autocomplete {
+	public TAC.Machine machine;
+	public string GetSuggestion(string partialInput) { throw new System.NotImplementedException(); }
+}

@@ -1,0 +1,12 @@
+// Skeleton: declarations only, filled in by later work.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Miniscript;
+
+public class EditorCustomColorizer : UnityEngine.MonoBehaviour {
+	public ValMap map;
+	public void Apply() { throw new System.NotImplementedException(); }
+}

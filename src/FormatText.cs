@@ -1,0 +1,11 @@
+// Skeleton: declarations only, filled in by later work.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Miniscript;
+
+public class FormatText : UnityEngine.MonoBehaviour {
+	public void SetString(string s) { throw new System.NotImplementedException(); }
+}

@@ -1,0 +1,11 @@
+// Skeleton: declarations only, filled in by later work.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Miniscript;
+
+public class RealFileDisk : Disk {
+	public void Open(string path) { throw new System.NotImplementedException(); }
+}

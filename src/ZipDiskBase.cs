@@ -1,0 +1,10 @@
+// Skeleton: declarations only, filled in by later work.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Miniscript;
+
+public abstract class ZipDiskBase : Disk {
+}
