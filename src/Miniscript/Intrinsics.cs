@@ -17,4 +17,19 @@ public static class HostInfo {
 	public static double version;
 }
 
+/// <summary>
+/// The standard intrinsic functions of the language.
+/// </summary>
+public static class Intrinsics {
+	// Registers every standard intrinsic (Intrinsic.Create) once; the interpreter calls it.
+	public static void InitIfNeeded() { }
+	// Fresh maps of the methods that values of each type find through `.` (e.g. [1,2].len).
+	public static ValMap ListType() { return new ValMap(); }
+	public static ValMap MapType() { return new ValMap(); }
+	public static ValMap NumberType() { return new ValMap(); }
+	public static ValMap StringType() { return new ValMap(); }
+	public static ValMap FunctionType() { return new ValMap(); }
+	public static ValList StackList(TAC.Machine vm) { throw new System.NotImplementedException(); }
+}
+
 }	// end namespace Miniscript

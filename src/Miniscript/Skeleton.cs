@@ -95,9 +95,6 @@ public class Intrinsic {
 		public static Result Waiting { get; }
 	}
 }
-public static class Intrinsics {
-	public static ValList StackList(TAC.Machine vm) { throw new System.NotImplementedException(); }
-}
 public static class TAC {
 	public class Line {
 	}
