@@ -19,6 +19,7 @@ public abstract class Value {
 	public virtual bool IsA(Value type, TAC.Machine vm) { throw new System.NotImplementedException(); }
 }
 public class ValNumber : Miniscript.Value {
+	public double value;
 	public ValNumber(double value) { }
 	public static ValNumber zero { get; }
 	public static ValNumber one { get; }
@@ -27,6 +28,7 @@ public class ValNumber : Miniscript.Value {
 	public override double Equality(Value rhs) { throw new System.NotImplementedException(); }
 }
 public class ValString : Miniscript.Value {
+	public string value;
 	public ValString(string value) { }
 	public static ValString magicIsA;
 	public static ValString empty { get; }
@@ -59,6 +61,7 @@ public class ValMap : Miniscript.Value {
 public class Function {
 }
 public class ValFunction : Miniscript.Value {
+	public Function function;
 	public ValFunction(Function function) { }
 	public override string ToString(TAC.Machine vm) { throw new System.NotImplementedException(); }
 	public override int Hash() { throw new System.NotImplementedException(); }
@@ -77,6 +80,7 @@ public class ValVar : Miniscript.Value {
 	public override double Equality(Value rhs) { throw new System.NotImplementedException(); }
 }
 public class Intrinsic {
+	public static Intrinsic GetByName(string name) { throw new System.NotImplementedException(); }
 	public IntrinsicCode code;
 	public static Dictionary<Value, string> shortNames;
 	public static Intrinsic Create(string name) { throw new System.NotImplementedException(); }
@@ -115,6 +119,7 @@ public static class TAC {
 		public Value ValueInContext(Value value) { throw new System.NotImplementedException(); }
 	}
 	public class Machine {
+		public double runTime;
 		public WeakReference interpreter;
 		public TextOutputMethod standardOutput;
 		public bool yielding;

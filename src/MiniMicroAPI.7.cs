@@ -1,0 +1,10 @@
+// Skeleton: declarations only, filled in by later work.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Miniscript;
+
+public partial class MiniMicroAPI : MonoBehaviour {
+	public static ValMap FileModule() { throw new System.NotImplementedException(); }
+	public static ValMap FileHandleClass() { throw new System.NotImplementedException(); }
+}
