@@ -1,11 +1,11 @@
-// Skeleton: declarations only, filled in by later work.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
-using Miniscript;
 
+/// <summary>
+/// Delivers a made-up key event (e.g. from the on-screen keyboard) to the console, the same way
+/// as a key event that comes through OnGUI.
+/// </summary>
 public static class FakeKeyEventDispatcher {
-	public static void Send(Event evt) { throw new System.NotImplementedException(); }
+	public static void Send(Event evt) {
+		foreach (var console in Object.FindObjectsOfType<Console>()) console.HandleKey(evt);
+	}
 }

@@ -51,6 +51,8 @@ public class MonoBehaviour : UnityEngine.Behaviour {
 }
 public sealed class GameObject : UnityEngine.Object {
 	public GameObject(string name) { }
+	public GameObject(string name, params Type[] components) { }
+	public string tag { get; set; }
 	public Transform transform { get; }
 	public bool activeInHierarchy { get; }
 	public bool active { get; set; }
@@ -222,6 +224,7 @@ public struct Vector4 {
 public struct Color {
 	public float a;
 	public Color(float r, float g, float b) { this = default; }
+	public Color(float r, float g, float b, float a) { this = default; }
 	public static Color white { get; }
 	public static Color black { get; }
 	public static Color gray { get; }
@@ -328,6 +331,7 @@ public sealed class QualitySettings {
 }
 public class PlayerPrefs {
 	public static string GetString(string key, string defaultValue) { throw new System.NotImplementedException(); }
+	public static void SetString(string key, string value) { throw new System.NotImplementedException(); }
 }
 public class Input {
 	public static bool GetKey(KeyCode key) { throw new System.NotImplementedException(); }
@@ -358,8 +362,15 @@ public sealed class RectTransformUtility {
 	public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint) { throw new System.NotImplementedException(); }
 	public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) { throw new System.NotImplementedException(); }
 }
+public static class Engine {
+	public static void Step() { throw new System.NotImplementedException(); }
+	public static void Reset() { throw new System.NotImplementedException(); }
+	public static Action sceneBuilder;
+	public static void QueueEvent(Event e) { throw new System.NotImplementedException(); }
+}
 public sealed class Event {
 	public Event() { }
+	public static Event current { get; set; }
 	public EventType type { get; set; }
 	public KeyCode keyCode { get; set; }
 	public char character { get; set; }
