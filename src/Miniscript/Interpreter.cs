@@ -80,7 +80,7 @@ public class Interpreter {
 
 	/// <summary>Compiles and runs one line of input; an unfinished block waits (NeedMoreInput) for more lines.</summary>
 	public void REPL(string sourceLine, double timeLimit = 60) {
-		if (parser == null) parser = new Parser();
+		if (parser == null) parser = new Parser(vm == null ? null : vm.globalContext.code);
 		if (vm == null) NewMachine();
 		else if (vm.done && !parser.NeedMoreInput()) vm.globalContext.ClearCode();
 		if (sourceLine == null) return;

@@ -11,7 +11,7 @@ namespace Miniscript {
 public class Parser {
 	public string errorContext;
 
-	List<TAC.Line> code = new List<TAC.Line>();	// top-level code
+	List<TAC.Line> code;	// top-level code
 	string pending;		// REPL source waiting for the rest of its block
 	bool needMore;
 
@@ -27,6 +27,9 @@ public class Parser {
 	FnState cur;
 	SourceLoc loc;
 	static readonly Value[] noArgs = new Value[0];
+
+	/// <summary>A parser whose top-level code goes to the given list (e.g. a machine's global code), or a new one.</summary>
+	public Parser(List<TAC.Line> code = null) { this.code = code ?? new List<TAC.Line>(); }
 
 	public bool NeedMoreInput() { return needMore; }
 
@@ -390,7 +393,7 @@ public class Parser {
 					Expect("]");
 					v = new ValSeqElem(Container(v), from);
 				}
-			} else if (t.text == "(" && !t.space) {
+			} else if (t.text == "(" && !(statementStart && t.space)) {
 				Next();
 				v = EmitT(Op.Call, v, null, List(")"));
 			} else return v;

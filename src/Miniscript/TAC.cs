@@ -142,8 +142,8 @@ public static class TAC {
 		public bool yielding;		// set to end the current time slice
 		public ValMap listType, mapType, numberType, stringType, functionType, versionMap;
 		public Context globalContext { get; private set; }
-		public int maxCallDepth = 2000;
 
+		const int maxCallDepth = 5000;
 		Stack<Context> stack = new Stack<Context>();
 		static readonly ValString selfKey = new ValString("self"), keyKey = new ValString("key"), valueKey = new ValString("value");
 		Stopwatch clock = Stopwatch.StartNew();
@@ -268,7 +268,7 @@ public static class TAC {
 			}
 			if (args.Count > ps.Count - first) throw new RuntimeException("Too Many Arguments (" + args.Count + " given, " + (ps.Count - first) + " allowed)");
 			for (int i = first; i < ps.Count; i++) {
-				c.variables.map[new ValString(ps[i].name)] = i - first < args.Count ? args[i - first] : ps[i].defaultValue;
+				c.variables.map[ps[i].key] = i - first < args.Count ? args[i - first] : ps[i].defaultValue;
 			}
 			stack.Push(c);
 			if (c.intrinsic != null) RunIntrinsic(c);

@@ -17,7 +17,7 @@ public static class UnitTest {
 
 	public static void Run() {
 		var sb = new StringBuilder();
-		var outFn = Intrinsic.Create("_out");
+		var outFn = Intrinsic.Create("");
 		outFn.AddParam("x");
 		outFn.code = (context, partialResult) => {
 			if (sb.Length > 0) sb.Append(' ');
@@ -27,6 +27,8 @@ public static class UnitTest {
 		for (int i = 0; i < cases.GetLength(0); i++) {
 			sb.Clear();
 			var interp = new Interpreter(cases[i, 0], (s, lb) => { }, (s, lb) => sb.Append(s));
+			interp.Compile();
+			interp.SetGlobalValue("_out", outFn.GetFunc());
 			interp.RunUntilDone(1, false);
 			if (sb.ToString() != cases[i, 1]) UnityEngine.Debug.LogError("UnitTest failed: " + cases[i, 0] + "\n  got: " + sb + "\n  expected: " + cases[i, 1]);
 		}

@@ -170,7 +170,8 @@ public class Function {
 	public class Param {
 		public string name;
 		public Value defaultValue;
-		public Param(string name, Value defaultValue) { this.name = name; this.defaultValue = defaultValue; }
+		public ValString key;
+		public Param(string name, Value defaultValue) { this.name = name; this.defaultValue = defaultValue; key = new ValString(name); }
 	}
 	public List<Param> parameters = new List<Param>();
 	public List<TAC.Line> code;
