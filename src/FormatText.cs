@@ -1,11 +1,10 @@
-// Skeleton: declarations only, filled in by later work.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
-using Miniscript;
 
-public class FormatText : UnityEngine.MonoBehaviour {
-	public void SetString(string s) { throw new System.NotImplementedException(); }
+/// <summary>
+/// Shows a string on the text component beside it.
+/// </summary>
+public class FormatText : MonoBehaviour {
+	public void SetString(string s) {
+		GetComponent<TMPro.TMP_Text>().text = s;
+	}
 }

@@ -1,10 +1,8 @@
-// Skeleton: declarations only, filled in by later work.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
-using Miniscript;
 
-public class ScreenPanZoom : UnityEngine.MonoBehaviour {
+/// <summary>
+/// The screen camera's pan-and-zoom control.  ScreenAdjuster turns it off when the screen is
+/// laid out for a desktop window.
+/// </summary>
+public class ScreenPanZoom : MonoBehaviour {
 }
