@@ -1,0 +1,92 @@
+// Stand-in for the game engine's audio: AudioClip keeps samples, AudioSource keeps time; nothing is heard.
+using System;
+
+namespace UnityEngine {
+
+public sealed class AudioClip : Object {
+	float[] data = new float[0];
+	public int samples { get; private set; }
+	public int channels { get; private set; }
+	public int frequency { get; private set; }
+	public float length => frequency > 0 ? (float)samples / frequency : 0;
+	public bool loadInBackground => false;
+
+	public delegate void PCMReaderCallback(float[] data);
+	public delegate void PCMSetPositionCallback(int position);
+
+	public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
+		Create(name, lengthSamples, channels, frequency, stream, null);
+	/// <summary>A clip of lengthSamples per channel; the reader (if any) fills it in chunks.</summary>
+	public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream, PCMReaderCallback pcmreadercallback) {
+		var c = new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+		c.data = new float[lengthSamples * channels];
+		if (pcmreadercallback != null) {
+			var chunk = new float[4096 * channels];
+			for (int pos = 0; pos < c.data.Length; pos += chunk.Length) {
+				int n = Math.Min(chunk.Length, c.data.Length - pos);
+				if (n < chunk.Length) chunk = new float[n];
+				pcmreadercallback(chunk);
+				Array.Copy(chunk, 0, c.data, pos, n);
+			}
+		}
+		return c;
+	}
+	public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream, PCMReaderCallback pcmreadercallback, PCMSetPositionCallback pcmsetpositioncallback) =>
+		Create(name, lengthSamples, channels, frequency, stream, pcmreadercallback);
+
+	/// <summary>Copies samples (interleaved) from offsetSamples on; past the end reads as silence.</summary>
+	public bool GetData(float[] data, int offsetSamples) {
+		int start = offsetSamples * channels;
+		for (int i = 0; i < data.Length; i++) data[i] = start + i < this.data.Length ? this.data[start + i] : 0;
+		return true;
+	}
+	public bool SetData(float[] data, int offsetSamples) {
+		int start = offsetSamples * channels;
+		Array.Copy(data, 0, this.data, start, Math.Max(0, Math.Min(data.Length, this.data.Length - start)));
+		return true;
+	}
+	public bool LoadAudioData() => true;
+}
+
+public class AudioBehaviour : Behaviour { }
+
+/// <summary>Plays by the clock: isPlaying holds for clip.length / |pitch| seconds, or while looping.</summary>
+public sealed class AudioSource : AudioBehaviour {
+	public AudioClip clip { get; set; }
+	public float volume { get; set; } = 1;
+	public float panStereo { get; set; }
+	public float pitch { get; set; } = 1;
+	public bool loop { get; set; }
+	public bool mute { get; set; }
+	public bool playOnAwake { get; set; } = true;
+	float startTime;
+	bool playing;
+
+	float Elapsed => Time.realtimeSinceStartup - startTime;
+	float Duration => clip == null || pitch == 0 ? 0 : clip.length / Math.Abs(pitch);
+
+	public bool isPlaying => playing && clip != null && (loop || Elapsed < Duration);
+	/// <summary>The play position in samples, following the clock.</summary>
+	public int timeSamples {
+		get {
+			if (!isPlaying) return 0;
+			int s = (int)(Elapsed * Math.Abs(pitch) * clip.frequency);
+			return clip.samples > 0 ? s % clip.samples : 0;
+		}
+		set {
+			if (clip != null && clip.frequency > 0 && pitch != 0) startTime = Time.realtimeSinceStartup - value / (float)clip.frequency / Math.Abs(pitch);
+		}
+	}
+	public float time { get => clip == null || clip.frequency == 0 ? 0 : (float)timeSamples / clip.frequency; set => timeSamples = clip == null ? 0 : (int)(value * clip.frequency); }
+
+	public void Play() { playing = true; startTime = Time.realtimeSinceStartup; }
+	public void Play(ulong delay) => Play();
+	public void PlayOneShot(AudioClip c) { clip = c; Play(); }
+	public void Stop() { playing = false; }
+	public void Pause() { playing = false; }
+}
+
+public class AudioListener : Behaviour {
+	public static float volume { get; set; } = 1;
+}
+}

@@ -1,0 +1,192 @@
+// Stand-in for the game engine's UI parts: UI, TMPro, EventSystems, Events, Canvas, RectTransformUtility, XR, Rendering.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine {
+
+public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+
+public sealed class Canvas : Behaviour {
+	public RenderMode renderMode { get; set; }
+	public Camera worldCamera { get; set; }
+	public float scaleFactor { get; set; } = 1;
+	public int sortingOrder { get; set; }
+	/// <summary>The screen, or the camera's pixel rect when the canvas draws through a camera.</summary>
+	public Rect pixelRect => renderMode != RenderMode.ScreenSpaceOverlay && worldCamera != null ? worldCamera.pixelRect : new Rect(0, 0, Screen.width, Screen.height);
+}
+
+/// <summary>Rect arithmetic: a rect transform's rect placed at its world position, scaled by lossyScale.</summary>
+public sealed class RectTransformUtility {
+	public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint) {
+		Vector3 p = rect.position, s = rect.lossyScale;
+		localPoint = new Vector2((screenPoint.x - p.x) / (s.x == 0 ? 1 : s.x), (screenPoint.y - p.y) / (s.y == 0 ? 1 : s.y));
+		return true;
+	}
+	public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) =>
+		ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && rect.rect.Contains(local);
+	public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
+}
+}
+
+namespace UnityEngine.Events {
+public delegate void UnityAction();
+public delegate void UnityAction<T0>(T0 arg0);
+public abstract class UnityEventBase { }
+/// <summary>Calls its listeners in the order they were added.</summary>
+[Serializable]
+public class UnityEvent : UnityEventBase {
+	readonly List<UnityAction> calls = new List<UnityAction>();
+	public void AddListener(UnityAction call) { calls.Add(call); }
+	public void RemoveListener(UnityAction call) { calls.Remove(call); }
+	public void RemoveAllListeners() { calls.Clear(); }
+	public void Invoke() { foreach (var c in calls.ToArray()) c(); }
+}
+[Serializable]
+public abstract class UnityEvent<T0> : UnityEventBase {
+	readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+	public void AddListener(UnityAction<T0> call) { calls.Add(call); }
+	public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
+	public void RemoveAllListeners() { calls.Clear(); }
+	public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
+}
+}
+
+namespace UnityEngine.EventSystems {
+public abstract class UIBehaviour : MonoBehaviour { }
+public class EventSystem : UIBehaviour {
+	public static EventSystem current { get; set; }
+	public GameObject currentSelectedGameObject { get; private set; }
+	public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
+	void OnEnable() { if (current == null) current = this; }
+	void OnDisable() { if (current == this) current = null; }
+}
+public abstract class AbstractEventData {
+	public bool used { get; private set; }
+	public void Use() { used = true; }
+}
+public class BaseEventData : AbstractEventData {
+	public BaseEventData(EventSystem eventSystem) { }
+	public GameObject selectedObject { get; set; }
+}
+public enum PointerEventDataInputButton { Left = 0, Right = 1, Middle = 2 }
+public class PointerEventData : BaseEventData {
+	public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+	public Vector2 position { get; set; }
+	public Vector2 delta { get; set; }
+	public Vector2 pressPosition { get; set; }
+	public Camera pressEventCamera { get; set; }
+	public Camera enterEventCamera { get; set; }
+	public int pointerId { get; set; }
+	public GameObject pointerPress { get; set; }
+}
+public interface IEventSystemHandler { }
+public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
+}
+
+namespace UnityEngine.UI {
+public abstract class Graphic : UIBehaviour {
+	public virtual Color color { get; set; } = Color.white;
+	public bool raycastTarget { get; set; } = true;
+	public RectTransform rectTransform => transform as RectTransform;
+	public Canvas canvas => GetComponentInParent<Canvas>();
+}
+public abstract class MaskableGraphic : Graphic { }
+public class Image : MaskableGraphic {
+	public Sprite sprite { get; set; }
+	public bool preserveAspect { get; set; }
+	public float fillAmount { get; set; } = 1;
+}
+public class RawImage : MaskableGraphic {
+	public Texture texture { get; set; }
+	public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
+}
+public struct ColorBlock {
+	public Color normalColor { get; set; }
+	public Color highlightedColor { get; set; }
+	public Color pressedColor { get; set; }
+	public Color selectedColor { get; set; }
+	public Color disabledColor { get; set; }
+	public float colorMultiplier { get; set; }
+	public float fadeDuration { get; set; }
+	public static ColorBlock defaultColorBlock => new ColorBlock {
+		normalColor = Color.white, highlightedColor = new Color(.96f, .96f, .96f), pressedColor = new Color(.78f, .78f, .78f),
+		selectedColor = new Color(.96f, .96f, .96f), disabledColor = new Color(.78f, .78f, .78f, .5f), colorMultiplier = 1, fadeDuration = .1f };
+}
+public class Selectable : UIBehaviour {
+	public bool interactable { get; set; } = true;
+	public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
+	public Graphic targetGraphic { get; set; }
+	public void Select() { if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject); }
+}
+public class Button : Selectable {
+	public class ButtonClickedEvent : UnityEvent { }
+	public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+	/// <summary>A click: calls the listeners when active and interactable.</summary>
+	public void Press() { if (isActiveAndEnabled && interactable) onClick.Invoke(); }
+}
+public class CanvasScaler : UIBehaviour {
+	public float scaleFactor { get; set; } = 1;
+}
+public class ScrollRect : UIBehaviour {
+	public float scrollSensitivity { get; set; } = 1;
+	public float verticalNormalizedPosition { get; set; }
+	public float horizontalNormalizedPosition { get; set; }
+	public RectTransform content { get; set; }
+	public RectTransform viewport { get; set; }
+	public bool vertical { get; set; } = true;
+	public bool horizontal { get; set; } = true;
+}
+}
+
+namespace TMPro {
+public abstract class TMP_Text : UnityEngine.UI.MaskableGraphic {
+	public virtual string text { get; set; }
+	public float fontSize { get; set; } = 36;
+	/// <summary>An estimate: 0.6 em per character of the longest line.</summary>
+	public virtual float preferredWidth {
+		get {
+			int n = 0;
+			foreach (var line in (text ?? "").Split('\n')) n = Math.Max(n, line.Length);
+			return n * fontSize * .6f;
+		}
+	}
+	public virtual float preferredHeight => (text ?? "").Split('\n').Length * fontSize * 1.2f;
+	public virtual void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false) { }
+	public void SetText(string s) { text = s; }
+}
+public class TextMeshProUGUI : TMP_Text { }
+public class TMP_InputField : UnityEngine.UI.Selectable {
+	public string text { get; set; } = "";
+	public bool isFocused { get; set; }
+	public void ActivateInputField() { isFocused = true; }
+	public void DeactivateInputField() { isFocused = false; }
+}
+}
+
+namespace UnityEngine.XR {
+public enum XRNode { LeftEye = 0, RightEye = 1, CenterEye = 2, Head = 3, LeftHand = 4, RightHand = 5, GameController = 6 }
+public enum InputDeviceRole : uint { Unknown = 0, Generic = 1, LeftHanded = 2, RightHanded = 3, GameController = 4 }
+public struct InputDevice {
+	public string name { get; }
+	public InputDeviceRole role { get; }
+	public bool isValid => false;
+	public bool SendHapticImpulse(uint channel, float amplitude, float duration = 1.0f) => false;
+}
+/// <summary>No XR hardware: no device is ever found.</summary>
+public class InputDevices {
+	public static void GetDevicesAtXRNode(XRNode node, List<InputDevice> inputDevices) { inputDevices.Clear(); }
+	public static void GetDevices(List<InputDevice> inputDevices) { inputDevices.Clear(); }
+}
+}
+
+namespace UnityEngine.Rendering {
+public enum IndexFormat { UInt16 = 0, UInt32 = 1 }
+}
