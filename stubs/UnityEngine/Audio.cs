@@ -9,10 +9,8 @@ public sealed class AudioClip : Object {
 	public int channels { get; private set; }
 	public int frequency { get; private set; }
 	public float length => frequency > 0 ? (float)samples / frequency : 0;
-	public bool loadInBackground => false;
 
 	public delegate void PCMReaderCallback(float[] data);
-	public delegate void PCMSetPositionCallback(int position);
 
 	public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
 		Create(name, lengthSamples, channels, frequency, stream, null);
@@ -31,8 +29,6 @@ public sealed class AudioClip : Object {
 		}
 		return c;
 	}
-	public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream, PCMReaderCallback pcmreadercallback, PCMSetPositionCallback pcmsetpositioncallback) =>
-		Create(name, lengthSamples, channels, frequency, stream, pcmreadercallback);
 
 	/// <summary>Copies samples (interleaved) from offsetSamples on; past the end reads as silence.</summary>
 	public bool GetData(float[] data, int offsetSamples) {
@@ -45,7 +41,6 @@ public sealed class AudioClip : Object {
 		Array.Copy(data, 0, this.data, start, Math.Max(0, Math.Min(data.Length, this.data.Length - start)));
 		return true;
 	}
-	public bool LoadAudioData() => true;
 }
 
 public class AudioBehaviour : Behaviour { }
@@ -57,8 +52,6 @@ public sealed class AudioSource : AudioBehaviour {
 	public float panStereo { get; set; }
 	public float pitch { get; set; } = 1;
 	public bool loop { get; set; }
-	public bool mute { get; set; }
-	public bool playOnAwake { get; set; } = true;
 	float startTime;
 	bool playing;
 
@@ -77,16 +70,8 @@ public sealed class AudioSource : AudioBehaviour {
 			if (clip != null && clip.frequency > 0 && pitch != 0) startTime = Time.realtimeSinceStartup - value / (float)clip.frequency / Math.Abs(pitch);
 		}
 	}
-	public float time { get => clip == null || clip.frequency == 0 ? 0 : (float)timeSamples / clip.frequency; set => timeSamples = clip == null ? 0 : (int)(value * clip.frequency); }
 
 	public void Play() { playing = true; startTime = Time.realtimeSinceStartup; }
-	public void Play(ulong delay) => Play();
-	public void PlayOneShot(AudioClip c) { clip = c; Play(); }
 	public void Stop() { playing = false; }
-	public void Pause() { playing = false; }
-}
-
-public class AudioListener : Behaviour {
-	public static float volume { get; set; } = 1;
 }
 }

@@ -151,7 +151,7 @@ public static class Engine {
 			}
 		}
 	}
-	static bool Serialized(FieldInfo f) => !f.IsInitOnly && !f.IsNotSerialized
+	static bool Serialized(FieldInfo f) => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false)
 		&& (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && SerializableType(f.FieldType);
 	static bool SerializableType(Type t) {
 		if (t.IsArray) return SerializableType(t.GetElementType());
@@ -183,12 +183,9 @@ public class Time {
 	public static float unscaledDeltaTime { get; private set; }
 	public static float unscaledTime => time;
 	public static float timeScale { get; set; } = 1;
-	public static float fixedDeltaTime { get; set; } = 0.02f;
-	public static float smoothDeltaTime => deltaTime;
 	public static int frameCount { get; private set; }
 	/// <summary>Seconds on the real clock, now.</summary>
 	public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
-	public static double timeAsDouble => time;
 
 	internal static void NextFrame() {
 		double now = clock.Elapsed.TotalSeconds;
@@ -213,16 +210,13 @@ public class Debug {
 	public static void LogError(object message, Object context) => LogError(message);
 	public static void LogException(Exception exception) => Log("Exception: " + exception);
 	public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-	public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-	public static void Assert(bool condition, object message) { if (!condition) LogError(message); }
 }
 
-public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
+public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, WebGLPlayer = 17 }
 
 public class Application {
 	public static string absoluteURL { get; set; } = "";
 	public static string streamingAssetsPath => System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-	public static string dataPath => AppContext.BaseDirectory;
 	public static string persistentDataPath {
 		get {
 			var p = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "PlayerData");
@@ -232,14 +226,10 @@ public class Application {
 	}
 	public static int targetFrameRate { get; set; } = -1;
 	public static bool isMobilePlatform => false;
-	public static bool isEditor => false;
-	public static bool runInBackground { get; set; } = true;
 	public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-	public static string version => "1.0";
 	/// <summary>Set by Quit; the host may end its loop on it.</summary>
 	public static bool quitRequested;
 	public static void Quit() { quitRequested = true; }
-	public static void OpenURL(string url) { }
 }
 
 public sealed class QualitySettings {
@@ -266,6 +256,5 @@ namespace UnityEngine.SceneManagement {
 public class SceneManager {
 	/// <summary>The scene is destroyed at the end of the frame, then Engine.sceneBuilder builds it again.</summary>
 	public static void LoadScene(string sceneName) { Engine.reloadScene = true; }
-	public static void LoadScene(int sceneBuildIndex) { Engine.reloadScene = true; }
 }
 }

@@ -8,30 +8,18 @@ public struct Vector2 {
 	public float x, y;
 	public Vector2(float x, float y) { this.x = x; this.y = y; }
 	public static Vector2 zero => new Vector2(0, 0);
-	public static Vector2 one => new Vector2(1, 1);
 	public float magnitude => (float)Math.Sqrt(x * x + y * y);
 	public float sqrMagnitude => x * x + y * y;
-	public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-	public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-	public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
-	public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-	public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
-	public static Vector2 Min(Vector2 a, Vector2 b) => new Vector2(Math.Min(a.x, b.x), Math.Min(a.y, b.y));
-	public static Vector2 Max(Vector2 a, Vector2 b) => new Vector2(Math.Max(a.x, b.x), Math.Max(a.y, b.y));
 	public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 	public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-	public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
 	public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-	public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
 	public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 	public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
 	public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 	public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 	public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-	public override bool Equals(object o) => o is Vector2 v && x == v.x && y == v.y;
-	public override int GetHashCode() => HashCode.Combine(x, y);
 	public override string ToString() => ToString("F2");
-	public string ToString(string format) => "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", " + y.ToString(format, CultureInfo.InvariantCulture) + ")";
+	public string ToString(string format) => Mathf.Join(format, x, y);
 }
 
 public struct Vector2Int {
@@ -39,10 +27,6 @@ public struct Vector2Int {
 	public Vector2Int(int x, int y) { this.x = x; this.y = y; }
 	public static Vector2Int zero => new Vector2Int(0, 0);
 	public static implicit operator Vector2(Vector2Int v) => new Vector2(v.x, v.y);
-	public static bool operator ==(Vector2Int a, Vector2Int b) => a.x == b.x && a.y == b.y;
-	public static bool operator !=(Vector2Int a, Vector2Int b) => !(a == b);
-	public override bool Equals(object o) => o is Vector2Int v && this == v;
-	public override int GetHashCode() => HashCode.Combine(x, y);
 	public override string ToString() => "(" + x + ", " + y + ")";
 }
 
@@ -52,40 +36,28 @@ public struct Vector3 {
 	public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
 	public static Vector3 zero => new Vector3(0, 0, 0);
 	public static Vector3 one => new Vector3(1, 1, 1);
-	public static Vector3 up => new Vector3(0, 1, 0);
-	public static Vector3 right => new Vector3(1, 0, 0);
-	public static Vector3 forward => new Vector3(0, 0, 1);
 	public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
 	public float sqrMagnitude => x * x + y * y + z * z;
-	public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 	public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-	public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
-	public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 	public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 	public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
 	public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
 	public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 	public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-	public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
 	public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-	public static Vector3 operator *(float d, Vector3 a) => a * d;
 	public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
 	public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
 	public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
-	public override bool Equals(object o) => o is Vector3 v && x == v.x && y == v.y && z == v.z;
-	public override int GetHashCode() => HashCode.Combine(x, y, z);
 	public override string ToString() => ToString("F2");
-	public string ToString(string format) => "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", " + y.ToString(format, CultureInfo.InvariantCulture) + ", " + z.ToString(format, CultureInfo.InvariantCulture) + ")";
+	public string ToString(string format) => Mathf.Join(format, x, y, z);
 }
 
 public struct Vector4 {
 	public float x, y, z, w;
 	public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 	public static Vector4 zero => new Vector4(0, 0, 0, 0);
-	public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0);
-	public static implicit operator Vector4(Vector2 v) => new Vector4(v.x, v.y, 0, 0);
 	public override string ToString() => ToString("F2");
-	public string ToString(string format) => "(" + string.Join(", ", Array.ConvertAll(new[] { x, y, z, w }, f => f.ToString(format, CultureInfo.InvariantCulture))) + ")";
+	public string ToString(string format) => Mathf.Join(format, x, y, z, w);
 }
 
 public struct Color {
@@ -95,25 +67,15 @@ public struct Color {
 	public static Color white => new Color(1, 1, 1);
 	public static Color black => new Color(0, 0, 0);
 	public static Color gray => new Color(.5f, .5f, .5f);
-	public static Color grey => gray;
 	public static Color red => new Color(1, 0, 0);
 	public static Color green => new Color(0, 1, 0);
 	public static Color blue => new Color(0, 0, 1);
-	public static Color yellow => new Color(1, .92156863f, .015686275f);
-	public static Color cyan => new Color(0, 1, 1);
-	public static Color magenta => new Color(1, 0, 1);
 	public static Color clear => new Color(0, 0, 0, 0);
-	public static Color Lerp(Color a, Color b, float t) { t = Mathf.Clamp01(t); return LerpUnclamped(a, b, t); }
-	public static Color LerpUnclamped(Color a, Color b, float t) => new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+	public static Color Lerp(Color a, Color b, float t) { t = Mathf.Clamp01(t); return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t); }
 	public static Color operator *(Color a, Color b) => new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
-	public static Color operator *(Color a, float d) => new Color(a.r * d, a.g * d, a.b * d, a.a * d);
-	public static Color operator +(Color a, Color b) => new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
-	public static Color operator -(Color a, Color b) => new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
 	public static bool operator ==(Color x, Color y) => Math.Abs(x.r - y.r) < 1e-5f && Math.Abs(x.g - y.g) < 1e-5f && Math.Abs(x.b - y.b) < 1e-5f && Math.Abs(x.a - y.a) < 1e-5f;
 	public static bool operator !=(Color x, Color y) => !(x == y);
-	public override bool Equals(object o) => o is Color c && r == c.r && g == c.g && b == c.b && a == c.a;
-	public override int GetHashCode() => HashCode.Combine(r, g, b, a);
-	public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
+	public override string ToString() => "RGBA" + Mathf.Join("F3", r, g, b, a);
 
 	/// <summary>Hue, saturation and value, each 0-1.</summary>
 	public static void RGBToHSV(Color c, out float H, out float S, out float V) {
@@ -145,9 +107,7 @@ public struct Color {
 public struct Color32 {
 	public byte r, g, b, a;
 	public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-	public static Color32 Lerp(Color32 a, Color32 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-	public static Color32 LerpUnclamped(Color32 a, Color32 b, float t) => new Color32(
-		(byte)(a.r + (b.r - a.r) * t), (byte)(a.g + (b.g - a.g) * t), (byte)(a.b + (b.b - a.b) * t), (byte)(a.a + (b.a - a.a) * t));
+	public static Color32 Lerp(Color32 a, Color32 b, float t) { t = Mathf.Clamp01(t); return new Color32((byte)(a.r + (b.r - a.r) * t), (byte)(a.g + (b.g - a.g) * t), (byte)(a.b + (b.b - a.b) * t), (byte)(a.a + (b.a - a.a) * t)); }
 	static byte B(float f) => (byte)Math.Round(Math.Clamp(f, 0, 1) * 255);
 	public static implicit operator Color32(Color c) => new Color32(B(c.r), B(c.g), B(c.b), B(c.a));
 	public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
@@ -160,27 +120,18 @@ public struct Rect {
 	public float width { get; set; }
 	public float height { get; set; }
 	public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-	public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
 	public float xMin { get => x; set { float m = xMax; x = value; width = m - x; } }
 	public float yMin { get => y; set { float m = yMax; y = value; height = m - y; } }
 	public float xMax { get => x + width; set => width = value - x; }
 	public float yMax { get => y + height; set => height = value - y; }
 	public float left => x;
-	public float right => x + width;
 	public float top => y;
-	public float bottom => y + height;
-	public Vector2 position { get => new Vector2(x, y); set { x = value.x; y = value.y; } }
-	public Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
 	public Vector2 min { get => new Vector2(xMin, yMin); set { xMin = value.x; yMin = value.y; } }
 	public Vector2 max { get => new Vector2(xMax, yMax); set { xMax = value.x; yMax = value.y; } }
 	public Vector2 center => new Vector2(x + width / 2, y + height / 2);
 	public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
-	public bool Contains(Vector3 p) => Contains((Vector2)p);
-	public bool Overlaps(Rect o) => o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax;
 	public static bool operator ==(Rect a, Rect b) => a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;
 	public static bool operator !=(Rect a, Rect b) => !(a == b);
-	public override bool Equals(object o) => o is Rect r && this == r;
-	public override int GetHashCode() => HashCode.Combine(x, y, width, height);
 	public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
 }
 
@@ -188,10 +139,9 @@ public struct Bounds {
 	public Vector3 center { get; set; }
 	public Vector3 extents { get; set; }
 	public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * .5f; }
-	public Vector3 size { get => extents * 2; set => extents = value * .5f; }
+	public Vector3 size => extents * 2;
 	public Vector3 min => center - extents;
 	public Vector3 max => center + extents;
-	public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
 	public Vector3 ClosestPoint(Vector3 p) => Vector3.Min(Vector3.Max(p, min), max);
 }
 
@@ -199,10 +149,7 @@ public struct Mathf {
 	public const float PI = 3.14159274F;
 	public const float Deg2Rad = PI * 2F / 360F;
 	public const float Rad2Deg = 1F / Deg2Rad;
-	public const float Infinity = float.PositiveInfinity;
-	public const float Epsilon = float.Epsilon;
 	public static float Abs(float f) => Math.Abs(f);
-	public static int Abs(int i) => Math.Abs(i);
 	public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
 	public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
 	public static float Clamp01(float value) => Clamp(value, 0, 1);
@@ -215,26 +162,17 @@ public struct Mathf {
 	public static int Max(int a, int b) => a > b ? a : b;
 	public static float Floor(float f) => (float)Math.Floor(f);
 	public static int FloorToInt(float f) => (int)Math.Floor(f);
-	public static float Ceil(float f) => (float)Math.Ceiling(f);
-	public static int CeilToInt(float f) => (int)Math.Ceiling(f);
 	public static float Sqrt(float f) => (float)Math.Sqrt(f);
 	public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-	public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-	public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0;
 	public static float Sin(float f) => (float)Math.Sin(f);
 	public static float Cos(float f) => (float)Math.Cos(f);
-	public static float Tan(float f) => (float)Math.Tan(f);
-	public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
 	public static float Pow(float f, float p) => (float)Math.Pow(f, p);
-	public static float Log(float f) => (float)Math.Log(f);
-	public static float Sign(float f) => f >= 0 ? 1 : -1;
-	public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0, length);
-	public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), 1.1e-44f);
+	internal static string Join(string format, params float[] v) => "(" + string.Join(", ", Array.ConvertAll(v, f => f.ToString(format, CultureInfo.InvariantCulture))) + ")";
 }
 
 public struct LayerMask {
 	static readonly string[] layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-	public static int NameToLayer(string name) => Array.IndexOf(layers, name);
+	static int NameToLayer(string name) => Array.IndexOf(layers, name);
 	public static int GetMask(params string[] layerNames) {
 		int m = 0;
 		foreach (var n in layerNames) { int i = NameToLayer(n); if (i >= 0) m |= 1 << i; }

@@ -18,16 +18,13 @@ public class WWWForm {
 		content.Add(part, fieldName, fileName);
 	}
 	public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = content.Headers.ContentType.ToString() };
-	public byte[] data => content.ReadAsByteArrayAsync().Result;
 }
 }
 
 namespace UnityEngine.Networking {
-public class DownloadHandler : IDisposable {
+public class DownloadHandler {
 	public byte[] data { get; internal set; }
 	public string text => data == null ? null : Encoding.UTF8.GetString(data);
-	public bool isDone => data != null;
-	public void Dispose() { }
 }
 public sealed class DownloadHandlerBuffer : DownloadHandler { }
 
@@ -44,7 +41,6 @@ public class UnityWebRequest : IDisposable {
 	public DownloadHandler downloadHandler { get; set; }
 	public long responseCode { get; private set; }
 	public string error { get; private set; }
-	public int timeout { get; set; }
 	HttpContent body;
 	readonly Dictionary<string, string> requestHeaders = new Dictionary<string, string>();
 	Dictionary<string, string> responseHeaders;
@@ -59,20 +55,12 @@ public class UnityWebRequest : IDisposable {
 	public static UnityWebRequest Put(string uri, string bodyData) => Put(uri, Encoding.UTF8.GetBytes(bodyData));
 	public static UnityWebRequest Post(string uri, WWWForm formData) =>
 		new UnityWebRequest(uri, "POST") { body = formData.content, downloadHandler = new DownloadHandlerBuffer() };
-	public static UnityWebRequest Post(string uri, string postData) {
-		var r = Put(uri, postData);
-		r.method = "POST";
-		return r;
-	}
 
 	public bool isDone => task != null && task.IsCompleted;
 	public bool isNetworkError => isDone && networkError;
 	public bool isHttpError => isDone && !networkError && responseCode >= 400;
-	public Result result => !isDone ? Result.InProgress : networkError ? Result.ConnectionError : responseCode >= 400 ? Result.ProtocolError : Result.Success;
-	public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
 	public void SetRequestHeader(string name, string value) { requestHeaders[name] = value; }
-	public string GetResponseHeader(string name) => responseHeaders != null && responseHeaders.TryGetValue(name, out var v) ? v : null;
 	public Dictionary<string, string> GetResponseHeaders() => responseHeaders;
 
 	public UnityWebRequestAsyncOperation SendWebRequest() {
@@ -120,7 +108,6 @@ public class UnityWebRequest : IDisposable {
 		}
 	}
 
-	public void Abort() { }
 	public void Dispose() { }
 }
 }

@@ -21,11 +21,9 @@ public class Object {
 	public override bool Equals(object o) => ReferenceEquals(this, o) || (o == null && destroyed);
 	public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
 	public override string ToString() => name + " (" + GetType().FullName + ")";
-	public int GetInstanceID() => GetHashCode();
 
 	/// <summary>Destroys the object at the end of the frame.</summary>
 	public static void Destroy(Object obj) { if (Alive(obj)) Engine.doomed.Add(obj); }
-	public static void Destroy(Object obj, float t) => Destroy(obj);
 	public static void DestroyImmediate(Object obj) => Engine.Kill(obj);
 	public static void DontDestroyOnLoad(Object target) {
 		var g = target as GameObject ?? (target as Component)?.gameObject;
@@ -177,10 +175,6 @@ public sealed class GameObject : Object {
 		foreach (var g in Engine.objects) if (g.name == name && g.activeInHierarchy) return g;
 		return null;
 	}
-	public static GameObject FindWithTag(string tag) {
-		foreach (var g in Engine.objects) if (g.tag == tag && g.activeInHierarchy) return g;
-		return null;
-	}
 }
 
 public class Component : Object {
@@ -236,7 +230,6 @@ public class MonoBehaviour : Behaviour {
 	public void StopAllCoroutines() {
 		foreach (var c in Engine.coroutines.ToArray()) if (c.owner == this) c.Stop();
 	}
-	public static void print(object message) => Debug.Log(message);
 }
 
 public class Transform : Component, IEnumerable {
@@ -245,7 +238,6 @@ public class Transform : Component, IEnumerable {
 	public Vector3 localPosition { get; set; }
 	public Vector3 localScale { get; set; } = Vector3.one;
 	public Vector3 localEulerAngles { get; set; }
-	public Vector3 eulerAngles { get => localEulerAngles; set => localEulerAngles = value; }
 
 	internal Transform() { }
 
@@ -283,18 +275,6 @@ public class Transform : Component, IEnumerable {
 		}
 		return t;
 	}
-	public bool IsChildOf(Transform p) {
-		for (var t = this; t != null; t = t._parent) if (ReferenceEquals(t, p)) return true;
-		return false;
-	}
-	public int GetSiblingIndex() => _parent == null ? 0 : _parent.children.IndexOf(this);
-	public void SetSiblingIndex(int i) {
-		if (_parent == null) return;
-		_parent.children.Remove(this);
-		_parent.children.Insert(Math.Clamp(i, 0, _parent.children.Count), this);
-	}
-	public void SetAsFirstSibling() => SetSiblingIndex(0);
-	public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 	public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
 	internal virtual void CopyFrom(Transform s) {
@@ -374,7 +354,4 @@ public sealed class ContextMenu : Attribute { public ContextMenu(string itemName
 public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
 public sealed class HideInInspector : Attribute { }
 public sealed class SerializeField : Attribute { }
-public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int a, int b) { } }
 }

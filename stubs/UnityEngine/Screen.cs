@@ -7,20 +7,15 @@ public struct Resolution {
 	public int width { get; set; }
 	public int height { get; set; }
 	public int refreshRate { get; set; }
-	public RefreshRate refreshRateRatio => new RefreshRate { numerator = (uint)refreshRate, denominator = 1 };
-	public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
 }
 public struct RefreshRate {
 	public uint numerator, denominator;
 	public double value => denominator == 0 ? 0 : (double)numerator / denominator;
 }
 public struct DisplayInfo {
-	public int width, height;
 	public RefreshRate refreshRate;
-	public string name;
 }
 public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
 
 /// <summary>A 1024x768 window (until SetResolution) on a 1920x1080 desktop.</summary>
 public sealed class Screen {
@@ -29,20 +24,17 @@ public sealed class Screen {
 	public static int height { get; private set; } = 768;
 	public static float dpi => 96;
 	public static bool fullScreen { get; set; }
-	public static FullScreenMode fullScreenMode { get => fullScreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; set => fullScreen = value != FullScreenMode.Windowed; }
 	public static Resolution currentResolution => new Resolution { width = DesktopW, height = DesktopH, refreshRate = 60 };
-	public static Resolution[] resolutions => new[] { currentResolution };
 	public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 	public static Rect[] cutouts => new Rect[0];
 	public static Rect safeArea => new Rect(0, 0, width, height);
 	public static Vector2Int mainWindowPosition { get; set; }
-	public static DisplayInfo mainWindowDisplayInfo => new DisplayInfo { width = DesktopW, height = DesktopH, name = "Display",
+	public static DisplayInfo mainWindowDisplayInfo => new DisplayInfo {
 		refreshRate = new RefreshRate { numerator = 60, denominator = 1 } };
 	public static void SetResolution(int width, int height, bool fullscreen) {
 		Screen.width = width; Screen.height = height; fullScreen = fullscreen;
 	}
 	public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) => SetResolution(width, height, fullscreen);
-	public static void SetResolution(int width, int height, FullScreenMode mode) => SetResolution(width, height, mode != FullScreenMode.Windowed);
 	internal static void Reset() {
 		width = 1024; height = 768; fullScreen = false; orientation = ScreenOrientation.LandscapeLeft; mainWindowPosition = Vector2Int.zero;
 	}
@@ -50,14 +42,9 @@ public sealed class Screen {
 
 public class Display {
 	public static Display main { get; } = new Display();
-	public static Display[] displays { get; } = { main };
 	public int systemWidth => Screen.currentResolution.width;
 	public int systemHeight => Screen.currentResolution.height;
-	public int renderingWidth => Screen.width;
-	public int renderingHeight => Screen.height;
 }
-
-public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
 /// <summary>An orthographic camera; rect is normalized against the screen (or target texture).</summary>
 public sealed class Camera : Behaviour {
@@ -72,9 +59,6 @@ public sealed class Camera : Behaviour {
 	public float orthographicSize { get; set; } = 5;
 	public bool orthographic { get; set; } = true;
 	public int cullingMask { get; set; } = -1;
-	public float depth { get; set; }
-	public Color backgroundColor { get; set; }
-	public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.SolidColor;
 	public RenderTexture targetTexture { get; set; }
 
 	Vector2 Target => targetTexture != null ? new Vector2(targetTexture.width, targetTexture.height) : new Vector2(Screen.width, Screen.height);
@@ -89,17 +73,6 @@ public sealed class Camera : Behaviour {
 	public float aspect => pixelHeight == 0 ? 1 : (float)pixelWidth / pixelHeight;
 
 	public Vector3 ViewportToScreenPoint(Vector3 p) { var r = pixelRect; return new Vector3(r.x + p.x * r.width, r.y + p.y * r.height, p.z); }
-	public Vector3 ScreenToViewportPoint(Vector3 p) { var r = pixelRect; return new Vector3((p.x - r.x) / r.width, (p.y - r.y) / r.height, p.z); }
-	/// <summary>Orthographic: the viewport centre is the camera position; orthographicSize is half the height.</summary>
-	public Vector3 ScreenToWorldPoint(Vector3 p) {
-		var v = ScreenToViewportPoint(p);
-		var c = transform.position;
-		return new Vector3(c.x + (v.x - .5f) * 2 * orthographicSize * aspect, c.y + (v.y - .5f) * 2 * orthographicSize, p.z + c.z);
-	}
-	public Vector3 WorldToScreenPoint(Vector3 p) {
-		var c = transform.position;
-		return ViewportToScreenPoint(new Vector3((p.x - c.x) / (2 * orthographicSize * aspect) + .5f, (p.y - c.y) / (2 * orthographicSize) + .5f, p.z - c.z));
-	}
 	public void Render() { }
 }
 }

@@ -1,7 +1,5 @@
 // Stand-in for the game engine's textures, sprites, materials, meshes, renderers and colliders.
 using System;
-using System.IO;
-using System.IO.Compression;
 using StbImageSharp;
 
 namespace UnityEngine {
@@ -43,7 +41,6 @@ public sealed class Texture2D : Texture {
 	static int Mod(int a, int n) => ((a % n) + n) % n;
 
 	public Color GetPixel(int x, int y) => pix[Index(x, y)];
-	public Color32 GetPixel32(int x, int y) => pix[Index(x, y)];
 	public void SetPixel(int x, int y, Color color) {
 		if (x >= 0 && y >= 0 && x < width && y < height) pix[y * width + x] = color;
 	}
@@ -55,7 +52,6 @@ public sealed class Texture2D : Texture {
 		return r;
 	}
 	public Color32[] GetPixels32() => (Color32[])pix.Clone();
-	public Color32[] GetPixels32(int miplevel) => GetPixels32();
 	public void SetPixels(Color[] colors) => SetPixels(0, 0, width, height, colors);
 	public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors) {
 		for (int j = 0; j < blockHeight; j++)
@@ -88,52 +84,16 @@ public sealed class Texture2D : Texture {
 		return true;
 	}
 	public bool LoadImage(byte[] data, bool markNonReadable) => LoadImage(data);
-
-	/// <summary>Encodes as a PNG (8-bit RGBA, top row first as the format wants).</summary>
-	public byte[] EncodeToPNG() {
-		var raw = new MemoryStream();
-		using (var z = new ZLibStream(raw, CompressionLevel.Optimal, true)) {
-			for (int y = height - 1; y >= 0; y--) {
-				z.WriteByte(0);
-				for (int x = 0; x < width; x++) { var c = pix[y * width + x]; z.Write(new[] { c.r, c.g, c.b, c.a }); }
-			}
-		}
-		var o = new MemoryStream();
-		o.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-		var hdr = new byte[13];
-		BE(hdr, 0, (uint)width); BE(hdr, 4, (uint)height);
-		hdr[8] = 8; hdr[9] = 6;
-		Chunk(o, "IHDR", hdr);
-		Chunk(o, "IDAT", raw.ToArray());
-		Chunk(o, "IEND", new byte[0]);
-		return o.ToArray();
-	}
-	static void BE(byte[] b, int i, uint v) { b[i] = (byte)(v >> 24); b[i + 1] = (byte)(v >> 16); b[i + 2] = (byte)(v >> 8); b[i + 3] = (byte)v; }
-	static void Chunk(Stream o, string type, byte[] data) {
-		var b = new byte[data.Length + 12];
-		BE(b, 0, (uint)data.Length);
-		for (int i = 0; i < 4; i++) b[4 + i] = (byte)type[i];
-		data.CopyTo(b, 8);
-		uint crc = 0xFFFFFFFF;
-		for (int i = 4; i < b.Length - 4; i++) {
-			crc ^= b[i];
-			for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-		}
-		BE(b, b.Length - 4, ~crc);
-		o.Write(b);
-	}
 }
 
 public class RenderTexture : Texture {
 	public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
 	public static RenderTexture active { get; set; }
-	public void Release() { }
 }
 
 public sealed class Sprite : Object {
 	public Texture2D texture { get; private set; }
 	public Rect rect { get; private set; }
-	public Rect textureRect => rect;
 	/// <summary>Pivot in pixels from the rect's corner.</summary>
 	public Vector2 pivot { get; private set; }
 	public float pixelsPerUnit { get; private set; }
@@ -151,7 +111,6 @@ public sealed class Sprite : Object {
 
 public class Shader : Object {
 	public static Shader Find(string name) => new Shader { name = name };
-	public static int PropertyToID(string name) => name.GetHashCode();
 }
 
 public class Material : Object {
@@ -165,10 +124,6 @@ public class Material : Object {
 public sealed class MaterialPropertyBlock {
 	public readonly System.Collections.Generic.Dictionary<string, object> values = new System.Collections.Generic.Dictionary<string, object>();
 	public void SetColor(string name, Color value) { values[name] = value; }
-	public void SetFloat(string name, float value) { values[name] = value; }
-	public void SetTexture(string name, Texture value) { values[name] = value; }
-	public void SetVector(string name, Vector4 value) { values[name] = value; }
-	public void Clear() { values.Clear(); }
 }
 
 public sealed class Mesh : Object {
@@ -186,7 +141,6 @@ public sealed class Mesh : Object {
 		bounds = new Bounds((lo + hi) * .5f, hi - lo);
 	}
 	public void SetUVs(int channel, Vector4[] uvs) { this.uvs[channel] = uvs; }
-	public void Clear() { vertices = null; triangles = null; uv = null; colors = null; uvs.Clear(); }
 }
 
 public sealed class MeshFilter : Component {
@@ -197,17 +151,14 @@ public sealed class MeshFilter : Component {
 public class Renderer : Component {
 	public bool enabled { get; set; } = true;
 	public Material material { get; set; }
-	public Material sharedMaterial { get => material; set => material = value; }
 	public int sortingLayerID { get; set; }
 	public int sortingOrder { get; set; }
 	public MaterialPropertyBlock propertyBlock;
 	public void SetPropertyBlock(MaterialPropertyBlock properties) { propertyBlock = properties; }
-	public void GetPropertyBlock(MaterialPropertyBlock properties) { }
 }
 public sealed class SpriteRenderer : Renderer {
 	public Sprite sprite { get; set; }
 	public Color color { get; set; } = Color.white;
-	public bool flipX, flipY;
 }
 public class MeshRenderer : Renderer { }
 

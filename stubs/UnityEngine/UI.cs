@@ -12,7 +12,6 @@ public sealed class Canvas : Behaviour {
 	public RenderMode renderMode { get; set; }
 	public Camera worldCamera { get; set; }
 	public float scaleFactor { get; set; } = 1;
-	public int sortingOrder { get; set; }
 	/// <summary>The screen, or the camera's pixel rect when the canvas draws through a camera.</summary>
 	public Rect pixelRect => renderMode != RenderMode.ScreenSpaceOverlay && worldCamera != null ? worldCamera.pixelRect : new Rect(0, 0, Screen.width, Screen.height);
 }
@@ -70,43 +69,25 @@ public class BaseEventData : AbstractEventData {
 	public BaseEventData(EventSystem eventSystem) { }
 	public GameObject selectedObject { get; set; }
 }
-public enum PointerEventDataInputButton { Left = 0, Right = 1, Middle = 2 }
 public class PointerEventData : BaseEventData {
 	public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 	public Vector2 position { get; set; }
-	public Vector2 delta { get; set; }
-	public Vector2 pressPosition { get; set; }
 	public Camera pressEventCamera { get; set; }
-	public Camera enterEventCamera { get; set; }
-	public int pointerId { get; set; }
-	public GameObject pointerPress { get; set; }
 }
 public interface IEventSystemHandler { }
 public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
 public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
 }
 
 namespace UnityEngine.UI {
 public abstract class Graphic : UIBehaviour {
 	public virtual Color color { get; set; } = Color.white;
-	public bool raycastTarget { get; set; } = true;
 	public RectTransform rectTransform => transform as RectTransform;
-	public Canvas canvas => GetComponentInParent<Canvas>();
 }
 public abstract class MaskableGraphic : Graphic { }
 public class Image : MaskableGraphic {
 	public Sprite sprite { get; set; }
-	public bool preserveAspect { get; set; }
-	public float fillAmount { get; set; } = 1;
-}
-public class RawImage : MaskableGraphic {
-	public Texture texture { get; set; }
-	public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
 }
 public struct ColorBlock {
 	public Color normalColor { get; set; }
@@ -114,15 +95,10 @@ public struct ColorBlock {
 	public Color pressedColor { get; set; }
 	public Color selectedColor { get; set; }
 	public Color disabledColor { get; set; }
-	public float colorMultiplier { get; set; }
-	public float fadeDuration { get; set; }
-	public static ColorBlock defaultColorBlock => new ColorBlock {
-		normalColor = Color.white, highlightedColor = new Color(.96f, .96f, .96f), pressedColor = new Color(.78f, .78f, .78f),
-		selectedColor = new Color(.96f, .96f, .96f), disabledColor = new Color(.78f, .78f, .78f, .5f), colorMultiplier = 1, fadeDuration = .1f };
 }
 public class Selectable : UIBehaviour {
 	public bool interactable { get; set; } = true;
-	public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
+	public ColorBlock colors { get; set; }
 	public Graphic targetGraphic { get; set; }
 	public void Select() { if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject); }
 }
@@ -138,11 +114,6 @@ public class CanvasScaler : UIBehaviour {
 public class ScrollRect : UIBehaviour {
 	public float scrollSensitivity { get; set; } = 1;
 	public float verticalNormalizedPosition { get; set; }
-	public float horizontalNormalizedPosition { get; set; }
-	public RectTransform content { get; set; }
-	public RectTransform viewport { get; set; }
-	public bool vertical { get; set; } = true;
-	public bool horizontal { get; set; } = true;
 }
 }
 
@@ -160,14 +131,10 @@ public abstract class TMP_Text : UnityEngine.UI.MaskableGraphic {
 	}
 	public virtual float preferredHeight => (text ?? "").Split('\n').Length * fontSize * 1.2f;
 	public virtual void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false) { }
-	public void SetText(string s) { text = s; }
 }
 public class TextMeshProUGUI : TMP_Text { }
 public class TMP_InputField : UnityEngine.UI.Selectable {
 	public string text { get; set; } = "";
-	public bool isFocused { get; set; }
-	public void ActivateInputField() { isFocused = true; }
-	public void DeactivateInputField() { isFocused = false; }
 }
 }
 
@@ -183,7 +150,6 @@ public struct InputDevice {
 /// <summary>No XR hardware: no device is ever found.</summary>
 public class InputDevices {
 	public static void GetDevicesAtXRNode(XRNode node, List<InputDevice> inputDevices) { inputDevices.Clear(); }
-	public static void GetDevices(List<InputDevice> inputDevices) { inputDevices.Clear(); }
 }
 }
 
