@@ -161,9 +161,10 @@ public static class Engine {
 	}
 	static object Remap(object v, Dictionary<Object, Object> map) {
 		if (v is Object o) return map.TryGetValue(o, out var n) ? n : o;
-		if (v is Array a && !a.GetType().GetElementType().IsValueType) {
+		if (v is Array a) {
 			var copy = (Array)a.Clone();
-			for (int i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map), i);
+			if (!a.GetType().GetElementType().IsValueType)
+				for (int i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map), i);
 			return copy;
 		}
 		if (v is IList l && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>)) {

@@ -181,6 +181,7 @@ public class Component : Object {
 	internal GameObject go;
 	public GameObject gameObject => go;
 	public Transform transform => go?.transform;
+	public Component renderer => go.GetComponent<Renderer>();
 	public override string name { get => go?.name; set { if (go != null) go.name = value; } }
 	public string tag { get => go.tag; set => go.tag = value; }
 	public bool CompareTag(string t) => go.tag == t;
@@ -208,6 +209,7 @@ public class Behaviour : Component {
 		bool act = !dying && go.activeInHierarchy;
 		if (act && !awoken) {
 			awoken = true;
+			Engine.Send(this, "OnValidate");	// as the editor does when the scene is saved
 			Engine.Send(this, "Awake");
 			act = !dying && go.activeInHierarchy;
 		}

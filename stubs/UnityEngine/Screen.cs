@@ -51,7 +51,7 @@ public sealed class Camera : Behaviour {
 	/// <summary>The first enabled camera tagged "MainCamera".</summary>
 	public static Camera main {
 		get {
-			foreach (var b in Engine.behaviours) if (b is Camera c && c.live && c.CompareTag("MainCamera")) return c;
+			foreach (var b in Engine.behaviours) if (b is Camera c && c.enabled && c.gameObject.activeInHierarchy && c.CompareTag("MainCamera")) return c;
 			return null;
 		}
 	}

@@ -105,8 +105,6 @@ public class Selectable : UIBehaviour {
 public class Button : Selectable {
 	public class ButtonClickedEvent : UnityEvent { }
 	public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-	/// <summary>A click: calls the listeners when active and interactable.</summary>
-	public void Press() { if (isActiveAndEnabled && interactable) onClick.Invoke(); }
 }
 public class CanvasScaler : UIBehaviour {
 	public float scaleFactor { get; set; } = 1;
