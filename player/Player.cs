@@ -223,8 +223,8 @@ public static class Player {
 		pixel.largeFont = Font(fonts, 20, 28);
 		dm.prototypes[(int)DisplayManager.Mode.Pixel] = pixel;
 		obj = Child("Tile Display", protos);
-		obj.AddComponent<MeshRenderer>().material = new Material();
-		obj.AddComponent<MeshFilter>().mesh = new Mesh();
+		obj.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Sprites/Default"));
+		obj.AddComponent<MeshFilter>();
 		dm.prototypes[(int)DisplayManager.Mode.Tile] = obj.AddComponent<TileDisplay>();
 		var spriteProto = Child("Sprite", protos);
 		spriteProto.AddComponent<SpriteRenderer>();
