@@ -35,6 +35,7 @@ public class Autocomplete {
 				if (key is ValString) yield return key.ToString();
 			}
 		}
+		foreach (string name in Intrinsic.Names()) yield return name;
 	}
 
 	static bool IsIdentChar(char c) {

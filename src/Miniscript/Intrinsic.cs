@@ -24,6 +24,9 @@ public class Intrinsic {
 		return result;
 	}
 
+	/// <summary>The names of the named intrinsics (for tab completion).</summary>
+	public static IEnumerable<string> Names() { return byName.Keys; }
+
 	public static Intrinsic GetByName(string name) {
 		return byName.TryGetValue(name, out Intrinsic i) ? i : null;
 	}
