@@ -909,6 +909,13 @@ public class Shell : MonoBehaviour {
 	}
 
 	private void CreateVersionMap() {
+		var map = new ValMap();
+		map["miniscript"] = new ValString("1.0");
+		map["host"] = new ValNumber(HostInfo.version);
+		map["hostName"] = new ValString(HostInfo.name);
+		map["hostInfo"] = new ValString(HostInfo.info);
+		map["buildDate"] = new ValString(buildDate);
+		interpreter.vm.versionMap = map;
 	}
 	/// <summary>
 	/// Begin running the given source code.

@@ -171,9 +171,6 @@ public class IndexException : Miniscript.RuntimeException {
 public class TypeException : Miniscript.RuntimeException {
 	public TypeException(string message) : base(message) { }
 }
-public static class UnitTest {
-	public static void Run() { throw new System.NotImplementedException(); }
-}
 public class CodeEditor : UnityEngine.MonoBehaviour {
 	public string source { get; set; }
 	public string[] sourceArray { get; }
