@@ -387,8 +387,10 @@ public static class Intrinsics {
 		f = Intrinsic.Create("log");
 		f.AddParam("x", 0);
 		f.AddParam("base", 10);
-		f.code = (context, partialResult) =>
-			new Intrinsic.Result(Math.Log(context.GetLocal("x").DoubleValue()) / Math.Log(context.GetLocal("base").DoubleValue()));
+		f.code = (context, partialResult) => {
+			double x = context.GetLocal("x").DoubleValue(), b = context.GetLocal("base").DoubleValue();
+			return new Intrinsic.Result(b == 10 ? Math.Log10(x) : Math.Log(x) / Math.Log(b));
+		};
 
 		// round(x, decimalPlaces): halves round away from zero; negative places round to tens etc.
 		f = Intrinsic.Create("round");
