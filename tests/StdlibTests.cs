@@ -52,7 +52,9 @@ print f
 print ""end""
 ";
 		var lines = new List<string>();
-		Run(src, lines);
+		var interp = Run(src, lines);
+		Assert.True(interp.Running());	// yield ended the slice
+		interp.RunUntilDone(5);
 		var expected = new[] {
 			"8",
 			"42x3.50",
@@ -71,8 +73,8 @@ print ""end""
 			"[0, 1, 0, 1, 0, 1, 3, 3]",
 			"[1, 1, \"A66\", 1, 1]",
 			"[8, 14, 6, 1, 0]",
-			"9",
-			"[\"line 34\", \"line 36\"]",
+			"11",
+			"[\"line 35\", \"line 37\"]",
 			"end",
 		};
 		Assert.Equal(string.Join("\n", expected), string.Join("\n", lines));
