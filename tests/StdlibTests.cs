@@ -91,4 +91,13 @@ print ""end""
 		Assert.Equal(new[] { "done" }, lines);
 		Assert.InRange(clock.Elapsed.TotalSeconds, 0.15, 3);
 	}
+
+	[Fact]
+	public void UnitTestRunLogsNoFailure() {
+		var err = new System.IO.StringWriter();
+		var old = System.Console.Error;
+		System.Console.SetError(err);
+		try { UnitTest.Run(); } finally { System.Console.SetError(old); }
+		Assert.Equal("", err.ToString());
+	}
 }

@@ -27,7 +27,6 @@ public static class HostInfo {
 public static class Intrinsics {
 	static bool initialized;
 	static Random random = new Random();
-	static ValMap functionType;
 
 	// Registers every standard intrinsic (Intrinsic.Create) once; the interpreter calls it.
 	public static void InitIfNeeded() {
@@ -495,7 +494,7 @@ public static class Intrinsics {
 		Intrinsic.Create("string").code = (context, partialResult) =>
 			new Intrinsic.Result(context.vm.stringType ?? (context.vm.stringType = StringType()));
 		Intrinsic.Create("funcRef").code = (context, partialResult) =>
-			new Intrinsic.Result(functionType ?? (functionType = FunctionType()));
+			new Intrinsic.Result(context.vm.functionType ?? (context.vm.functionType = FunctionType()));
 	}
 
 	// Fresh maps of the methods that values of each type find through `.` (e.g. [1,2].len).

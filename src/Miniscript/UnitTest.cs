@@ -7,15 +7,15 @@ namespace Miniscript {
 /// </summary>
 public static class UnitTest {
 	static readonly string[,] cases = {
-		{ "print 2 + 3 * 4", "14" },
-		{ "print 7 % 3 == 1 and not 0", "1" },
+		{ "x = 3; y = x * 2 + 1; print y; print 7 % 3 == 1 and not 0", "7\n1" },
+		{ "print [1, \"a\", [2]] + [3]; print {\"a\": 1}", "[1, \"a\", [2], 3]\n{\"a\": 1}" },
+		{ "s = \"hello\"; print s[1:3] + s[-1] + (s - \"llo\")", "elohe" },
 		{ "x = [1,2]\nx.push 3\nprint x.len + x[-1]", "6" },
 		{ "print \"abc\".upper + \"-\" + \"a,b,c\".split(\",\").join(\"\")", "ABC-abc" },
-		{ "m = {\"a\": 1}\nm.b = 2\nprint m.a + m[\"b\"]", "3" },
-		{ "f = function(a, b=2)\n  return a * b\nend function\nprint f(5)", "10" },
-		{ "s = 0\nfor i in range(1, 4)\n  if i == 2 then continue\n  s = s + i\nend for\nprint s", "8" },
-		{ "print [3,1,2].sort.join(\",\") + \" \" + round(3.14159, 2)", "1,2,3 3.14" },
-		{ "A = {\"v\": 1}\nA.get = function()\n  return self.v\nend function\nb = new A\nb.v = 4\nprint b.get + (b isa A)", "5" },
+		{ "f = function(n); if n < 2 then return 1; return n * f(n-1); end function; print f(5)", "120" },
+		{ "A = {\"v\": 1}; A.get = function; return self.v; end function; b = new A; b.v = 2; print b.get; print b isa A", "2\n1" },
+		{ "t = 0; for i in range(1, 4); if i == 3 then continue; t += i; end for; print t", "7" },
+		{ "print 1 < 2 < 3 and not 3 < 2; print [3,1,2].sort.join(\",\") + \" \" + round(3.14159, 2)", "1\n1,2,3 3.14" },
 	};
 
 	public static void Run() {
@@ -29,7 +29,7 @@ public static class UnitTest {
 	static string Output(string source) {
 		var lines = new List<string>();
 		var interp = new Interpreter(source, (s, lineBreak) => lines.Add(s), (s, lineBreak) => lines.Add(s));
-		interp.RunUntilDone(1);
+		interp.RunUntilDone(1, false);
 		return string.Join("\n", lines);
 	}
 }
