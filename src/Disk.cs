@@ -1,20 +1,36 @@
-// Skeleton: declarations only, filled in by later work.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
-using Miniscript;
 
-public abstract class Disk : UnityEngine.MonoBehaviour {
-	public string ReadText(string path) { throw new System.NotImplementedException(); }
-	public List<string> ReadLines(string path) { throw new System.NotImplementedException(); }
-	public byte[] ReadBinary(string path) { throw new System.NotImplementedException(); }
-	public void WriteText(string path, string text) { throw new System.NotImplementedException(); }
-	public void WriteLines(string path, List<string> lines) { throw new System.NotImplementedException(); }
-	public void WriteBinary(string path, byte[] data) { throw new System.NotImplementedException(); }
-	public bool IsWriteable() { throw new System.NotImplementedException(); }
-	public bool Delete(string path, out string errMsg) { throw new System.NotImplementedException(); }
-	public bool MakeDir(string path, out string errMsg) { throw new System.NotImplementedException(); }
-	public void Close() { throw new System.NotImplementedException(); }
+/// <summary>
+/// Disk: a mountable file store (/sys, /usr, /usr2).  Paths given to a disk are
+/// relative to its root, with '/' separators (as FileUtils.GetDisk leaves them).
+/// A file that does not exist reads as null.
+/// </summary>
+public abstract class Disk : MonoBehaviour {
+	public abstract byte[] ReadBinary(string path);
+	public abstract void WriteBinary(string path, byte[] data);
+	public abstract bool IsWriteable();
+	public abstract bool Delete(string path, out string errMsg);
+	public abstract bool MakeDir(string path, out string errMsg);
+	public virtual void Close() {}
+
+	public string ReadText(string path) {
+		byte[] data = ReadBinary(path);
+		return data == null ? null : System.Text.Encoding.UTF8.GetString(data);
+	}
+
+	public List<string> ReadLines(string path) {
+		string text = ReadText(path);
+		if (text == null) return null;
+		return new List<string>(text.Replace("\r\n", "\n").Replace('\r', '\n').Split('\n'));
+	}
+
+	public void WriteText(string path, string text) {
+		WriteBinary(path, System.Text.Encoding.UTF8.GetBytes(text ?? ""));
+	}
+
+	public void WriteLines(string path, List<string> lines) {
+		WriteText(path, string.Join("\n", lines));
+	}
 }

@@ -1,11 +1,17 @@
-// Skeleton: declarations only, filled in by later work.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
-using Miniscript;
 
-public class DiskManager : UnityEngine.MonoBehaviour {
-	public void Mount(Disk disk, int slot) { throw new System.NotImplementedException(); }
+/// <summary>
+/// DiskManager: puts disks into the slots the shell can reach (slot 0 is /usr, slot 1 /usr2).
+/// </summary>
+public class DiskManager : MonoBehaviour {
+	static readonly string[] slotNames = { "usr", "usr2" };
+
+	public void Mount(Disk disk, int slot) {
+		FileUtils.disks[slotNames[slot]] = disk;
+	}
+
+	protected void OnDestroy() {
+		foreach (string name in slotNames) FileUtils.disks.Remove(name);
+	}
 }

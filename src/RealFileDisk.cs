@@ -1,11 +1,50 @@
-// Skeleton: declarations only, filled in by later work.
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
-using Miniscript;
 
+/// <summary>
+/// RealFileDisk: a disk that is a folder of the host file system.
+/// </summary>
 public class RealFileDisk : Disk {
-	public void Open(string path) { throw new System.NotImplementedException(); }
+	string root;
+
+	public void Open(string path) {
+		root = path;
+	}
+
+	string HostPath(string path) {
+		return Path.Combine(root, path ?? "");
+	}
+
+	public override byte[] ReadBinary(string path) {
+		string p = HostPath(path);
+		return File.Exists(p) ? File.ReadAllBytes(p) : null;
+	}
+
+	public override void WriteBinary(string path, byte[] data) {
+		File.WriteAllBytes(HostPath(path), data);
+	}
+
+	public override bool IsWriteable() {
+		return true;
+	}
+
+	public override bool Delete(string path, out string errMsg) {
+		string p = HostPath(path);
+		errMsg = null;
+		if (File.Exists(p)) File.Delete(p);
+		else if (!Directory.Exists(p)) errMsg = "File not found";
+		else if (Directory.EnumerateFileSystemEntries(p).Any()) errMsg = "Directory not empty";
+		else Directory.Delete(p);
+		return errMsg == null;
+	}
+
+	public override bool MakeDir(string path, out string errMsg) {
+		string p = HostPath(path);
+		errMsg = null;
+		if (File.Exists(p) || Directory.Exists(p)) errMsg = "File already exists";
+		else Directory.CreateDirectory(p);
+		return errMsg == null;
+	}
 }

@@ -1,11 +1,19 @@
-// Skeleton: declarations only, filled in by later work.
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using Miniscript;
+using Ionic.Zip;
 
+/// <summary>
+/// ZipDisk: a zip disk kept in a host file, which is created if it does not exist.
+/// </summary>
 public class ZipDisk : ZipDiskBase {
-	public void Open(string path) { throw new System.NotImplementedException(); }
+	public void Open(string path) {
+		if (File.Exists(path)) {
+			zip = ZipFile.Read(path);
+		} else {
+			zip = new ZipFile(path);
+			zip.Save();
+		}
+		Shell.instance.DiskReady(this);
+	}
 }
