@@ -1,11 +1,9 @@
-// Skeleton: declarations only, filled in by later work.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
-using UnityEngine;
-using Miniscript;
-
+/// <summary>
+/// Small string helpers.
+/// </summary>
 public static class StringUtils {
-	public static string Right(string s, int count) { throw new System.NotImplementedException(); }
+	/// <summary>The last count characters of s (all of s if it is shorter).</summary>
+	public static string Right(string s, int count) {
+		return count >= s.Length ? s : s.Substring(s.Length - count);
+	}
 }

@@ -319,6 +319,7 @@ public sealed class Screen {
 	public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) { throw new System.NotImplementedException(); }
 }
 public class Application {
+	public static string absoluteURL = "";
 	public static string streamingAssetsPath { get; }
 	public static string persistentDataPath { get; }
 	public static int targetFrameRate { get; set; }
