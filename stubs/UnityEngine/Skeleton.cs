@@ -156,6 +156,9 @@ public class RenderTexture : UnityEngine.Texture {
 	public static RenderTexture active { get; set; }
 }
 public sealed class Sprite : UnityEngine.Object {
+	public Texture2D texture { get; }
+	public Rect rect { get; }
+	public Vector2 pivot { get; }
 	public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { throw new System.NotImplementedException(); }
 	public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border) { throw new System.NotImplementedException(); }
 }
