@@ -51,11 +51,10 @@ public static class TextureUtils {
 		return result;
 	}
 
-	// Rebuilds tex at w x h (the same pixel count) from its own pixels.
+	// Rebuilds tex at w x h from its own pixels.
 	static void Replace(Texture2D tex, int w, int h, Func<int, int, (int, int)> source) {
 		var pixels = Remap(tex, w, h, source);
-		tex.width = w;
-		tex.height = h;
+		tex.Reinitialize(w, h);
 		tex.SetPixels32(pixels, 0);
 		tex.Apply();
 	}
