@@ -1,10 +1,3 @@
-// Skeleton: declarations only, filled in by later work.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
-using UnityEngine;
-using Miniscript;
-
+/// <summary>Home for asynchronous intrinsic helpers; MiniMicroAPI.4.cs imports it, and it holds none yet.</summary>
 public static class MiniMicroIntrinsicsAsync {
 }
