@@ -95,7 +95,7 @@ public class AudioLoader {
 	/// the extensible form. Answers the interleaved samples, or null (with a warning) for a file
 	/// whose header we cannot use.
 	/// </summary>
-	public static float[] DecodeWav(byte[] d, out int channels, out int rate) {
+	static float[] DecodeWav(byte[] d, out int channels, out int rate) {
 		channels = rate = 0;
 		if (d.Length < 12 || Tag(d, 0) != "RIFF" || Tag(d, 8) != "WAVE") return Reject("not a RIFF WAVE file");
 		int format = 0, bits = 0;
