@@ -1,12 +1,16 @@
-// Skeleton: declarations only, filled in by later work.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Miniscript;
 
-public class EditorCustomColorizer : UnityEngine.MonoBehaviour {
+/// <summary>
+/// Applies a map of colours (env.editorColors: name to colour string) to the code editor beside it.
+/// </summary>
+public class EditorCustomColorizer : MonoBehaviour {
 	public ValMap map;
-	public void Apply() { throw new System.NotImplementedException(); }
+
+	public void Apply() {
+		var editor = GetComponent<CodeEditor>();
+		foreach (var kv in map.map) {
+			editor.colors[kv.Key.ToString()] = ColorUtils.ToColor(kv.Value.ToString());
+		}
+	}
 }

@@ -143,12 +143,14 @@ public sealed class GameObject : Object {
 		return r.ToArray();
 	}
 	public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-	public T GetComponentInChildren<T>(bool includeInactive) {
+	/// <summary>Called on an inactive object, the search takes in its inactive parts (Shell opens the editor so).</summary>
+	public T GetComponentInChildren<T>(bool includeInactive) => Search<T>(includeInactive || !activeInHierarchy);
+	T Search<T>(bool includeInactive) {
 		if (includeInactive || activeInHierarchy) {
 			foreach (var c in components) if (c is T t) return t;
 		}
 		foreach (var ch in _transform.children) {
-			var r = ch.gameObject.GetComponentInChildren<T>(includeInactive);
+			var r = ch.gameObject.Search<T>(includeInactive);
 			if (r != null) return r;
 		}
 		return default;
