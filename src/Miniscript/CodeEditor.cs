@@ -25,6 +25,7 @@ public class CodeEditor : MonoBehaviour {
 
 	List<string> lines = new List<string> { "" };
 	TextPosition caret;
+	Event opener;	// the key event that opened the editor (as the console's command), not for the editor
 
 	/// <summary>The program; setting it keeps the caret where it was, as far as the new text allows.</summary>
 	public string source {
@@ -44,9 +45,13 @@ public class CodeEditor : MonoBehaviour {
 		caret.offset = Math.Max(0, Math.Min(pos.offset, lines[caret.line].Length));
 	}
 
+	protected void OnEnable() {
+		opener = Event.current;
+	}
+
 	protected void OnGUI() {
 		Event e = Event.current;
-		if (e == null || e.type != EventType.KeyDown) return;
+		if (e == null || e == opener || e.type != EventType.KeyDown) return;
 		string line = lines[caret.line];
 		switch (e.character == '\n' ? KeyCode.Return : e.keyCode) {
 		case KeyCode.Escape:
