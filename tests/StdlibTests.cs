@@ -100,4 +100,14 @@ print ""end""
 		try { UnitTest.Run(); } finally { System.Console.SetError(old); }
 		Assert.Equal("", err.ToString());
 	}
+
+	[Fact]
+	public void VersionAfterShellResetHoldsHostInfo() {
+		Player.Boot();
+		Player.Run("\x03");	// control-C: Shell resets the interpreter
+		var lines = Player.Run("v = version\nprint v.hostName + \"|\" + v.host + \"|\" + v.miniscript\nprint v.hostInfo\nprint v.buildDate\n").Split('\n');
+		Assert.Contains(HostInfo.name + "|" + HostInfo.version.ToString(System.Globalization.CultureInfo.InvariantCulture) + "|1.0", lines);
+		Assert.Contains(HostInfo.info, lines);
+		Assert.Contains(Shell.instance.buildDate, lines);
+	}
 }
