@@ -14,7 +14,7 @@ public static class FileUtils {
 	/// </summary>
 	public static string ResolvePath(string curdir, string path, out string error) {
 		error = null;
-		if (!path.StartsWith("/")) path = curdir + "/" + path;
+		if (!path.StartsWith("/")) path = curdir.TrimEnd('/') + "/" + path;
 		var parts = new List<string>();
 		foreach (string part in path.Split('/')) {
 			if (part == "" || part == ".") continue;
