@@ -142,6 +142,7 @@ public static class MiniscriptUtils {
 	}
 
 	public static Value ToValue(this List<string> list) {
+		if (list == null) return null;
 		return new ValList(list.Select(s => (Value)new ValString(s)).ToList());
 	}
 

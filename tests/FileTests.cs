@@ -85,7 +85,7 @@ public class FileTests : IDisposable {
 	public void LoadRunSaveReset() {
 		File.WriteAllText(Path.Combine(usr, "prog.ms"), "print \"prog ran\"");
 		Boot();
-		Player.Run("load \"prog.ms\"\n");
+		Player.Run("load \"prog\"\n");
 		Assert.Contains("prog ran", Player.Run("run\n"));
 		Player.Run("save \"copy.ms\"\n");
 		Assert.Equal("print \"prog ran\"", File.ReadAllText(Path.Combine(usr, "copy.ms")));
