@@ -17,7 +17,7 @@ public abstract class Disk : MonoBehaviour {
 
 	public string ReadText(string path) {
 		byte[] data = ReadBinary(path);
-		return data == null ? null : System.Text.Encoding.UTF8.GetString(data);
+		return data == null ? null : new System.IO.StreamReader(new System.IO.MemoryStream(data), System.Text.Encoding.UTF8).ReadToEnd();
 	}
 
 	public List<string> ReadLines(string path) {

@@ -101,7 +101,7 @@ public class ScreenAdjuster : MonoBehaviour
 		// Likewise, if it is close to a half-integer, snap it to that half-integer.
 		var halfModulo = scaleFactor % .5f;
 		// Example: 1.52 becomes 1.5.
-		if (halfModulo < .05f || halfModulo > .48f) {
+		if (halfModulo < .05f || halfModulo > .45f) {
 			scaleFactor = Mathf.Round(scaleFactor * 2f) / 2f;
 		}
 
