@@ -273,6 +273,7 @@ public class VirtualKeyboardKey : MonoBehaviour
 	{
 		UpdateLabel();
 		string keyName = keyConfig.usage[0].keyName;
+		isModifierKey = false;
 		if (keyName != null) {
 			// Only the base layer's name decides modifier status.
 			if (keyName.EndsWith("shift") || keyName.EndsWith("alt")) {
@@ -381,7 +382,7 @@ public class VirtualKeyboardKey : MonoBehaviour
 			}
 			return;
 		}
-		string keyName = keyConfig.usage[usageIdx].keyName.ToLowerInvariant();
+		string keyName = keyConfig.usage[usageIdx].keyName?.ToLowerInvariant();
 		if (string.IsNullOrEmpty(keyName)) return;
 
 		int keyCharCode = 0;
