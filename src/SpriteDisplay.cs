@@ -78,21 +78,10 @@ public class SpriteDisplay : DisplayBase {
 		// An ImageHandle has notified us of a change in its Texture2D object.
 		// This could indicate a change in resolution (unlikely) or in bounds
 		// (which may mean we need to adjust our sprites).  We deal with it
-		// gracefully by finding the associated MMSprite (if any), and deleting
-		// it from our set, so that the _handle update in Update can make a new
-		// one, basically.
-		MMSprite found = null;
-		foreach (MMSprite sprite in sprites) {
-			if (sprite.UsesTexture(tex)) {
-				found = sprite;
-				break;
-			}
-		}
-		if (found != null) {
-			// Only drops it from the set; Update then sees it missing and builds a new one, and
-			// the old object is left undestroyed.
-			sprites.Remove(found);  // (and when Update comes round, this will trigger making a new one)
-		}
+		// gracefully by finding the associated MMSprites (if any), and deleting
+		// them from our set, so that the _handle update in Update can make new
+		// ones, basically.
+		sprites.RemoveWhere(sprite => sprite.UsesTexture(tex));  // (and when Update comes round, this will trigger making new ones)
 		// Clearing the cache makes the next sprite build a new Sprite with the new texture size.
 		texToSpriteCache.Remove(tex);	// (nuke our cached Sprite, if we have one)
 	}

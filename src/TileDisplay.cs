@@ -120,12 +120,12 @@ public class TileDisplay : DisplayBase {
 	/// Clear this display to the given tile index (use -1 for empty)
 	/// </summary>
 	public void Clear(int toIndex=-1) {
-		// Drops the tint array, so GetColor returns white for every cell until SetColor is called
-		// again.
+		// Resets every cell's tint to white as well.
 		vertexColors = null;
 		for (int r = 0; r < rows; r++) {
 			for (int c = 0; c < cols; c++) {
 				Set(c, r, toIndex);
+				SetColor(c, r, Color.white);
 			}
 		}
 	}
@@ -186,8 +186,8 @@ public class TileDisplay : DisplayBase {
 
 	protected override void FillOutMap() {
 		base.FillOutMap();
-		// Returning false means the key was handled here and is not stored in the map; returning
-		// true lets the map store the value or rejects an invalid one.
+		// Returning false lets the map store the value; returning true keeps it out of the map
+		// (an invalid value, or a mode switch).
 		map.assignOverride = (key, value) => {
 			if (value == null) value = ValNumber.zero;
 
@@ -220,12 +220,12 @@ public class TileDisplay : DisplayBase {
 			case "tileSetTileSize":
 				Vector2 vec2;
 				if (!GetVector2(value, out vec2) || vec2.x <= 0 || vec2.y <= 0) return true;
-				// UVs only need regenerating when the number of tiles per tileset row changes,
-				// since that alters how indices map to rows and columns.
-				int oldWidth = tileset == null ? 0 : Mathf.FloorToInt(tileset.width / tilesetTileSize.x);
+				// UVs need regenerating when the tile size changes, since each tile's UV rect
+				// (and how indices map to rows and columns) follows from it.
+				Vector2 oldSize = tilesetTileSize;
 				tilesetTileSize = vec2;
 				tilesetCols = tileset == null ? 0 : Mathf.FloorToInt(tileset.width / tilesetTileSize.x);
-				if (tilesetCols != oldWidth) {
+				if (tilesetTileSize != oldSize) {
 					// Regenerate existing uvs
 					for (int r = 0; r < rows; r++) {
 						for (int c = 0; c < cols; c++) {
@@ -267,12 +267,11 @@ public class TileDisplay : DisplayBase {
 			case "mode":
 				DisplayManager.Mode mode = (DisplayManager.Mode)value.IntValue();
 				DisplayManager.instance.SetDisplayMode(layerNum, mode);
-				// Returning true also stores the mode value in the map.
 				return true;
 			default:
 				break;	// make other settings behave as normal
 			}
-			return true;
+			return false;
 		};
 
 		// We need to get the intrinsic values of several of these out of the map.
