@@ -518,9 +518,7 @@ public partial class MiniMicroAPI : MonoBehaviour {
 			var date = context.GetLocal("date", null);
 			if (date == null) dateTime = DateTime.Now;
 			else if (date is ValNumber) {
-				// The cast applies before the multiply, so fractional seconds are dropped.
-				// Example: 1.9 becomes 1 second past the epoch.
-				long ticks = (long)date.DoubleValue() * TimeSpan.TicksPerSecond + epochTicks;
+				long ticks = (long)(date.DoubleValue() * TimeSpan.TicksPerSecond) + epochTicks;
 				dateTime = new DateTime(ticks);
 			} else if (!DateTime.TryParse(date.ToString(), out dateTime)) return Intrinsic.Result.Null;
 			// InvariantCulture keeps month and day names and separators the same whatever the

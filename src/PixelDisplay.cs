@@ -259,7 +259,7 @@ public class PixelDisplay : DisplayBase
 				case "scrollY":
 					var vec2 = transform.localPosition;
 					vec2.y = -value.FloatValue() * 0.01f;
-					if (float.IsFinite(vec2.x)) transform.localPosition = vec2;
+					if (float.IsFinite(vec2.y)) transform.localPosition = vec2;
 					break;
 			}
 			return false;
