@@ -63,7 +63,7 @@ public class Console : MonoBehaviour {
 		switch (c) {
 		case '\n':
 			SetCaretPos(input.Length);
-			display.NextLine();
+			if (input.Length == 0 || (startPos + input.Length) % display.cols != 0) display.NextLine();	// (a full row has wrapped already)
 			inputInProgress = false;
 			Shell.instance.HandleCommand(input);
 			return;
