@@ -1,3 +1,4 @@
+using System.Text;
 using System;
 using System.IO;
 using Xunit;
@@ -158,5 +159,13 @@ public class FileTests : IDisposable {
 		File.WriteAllText(Path.Combine(usr2, "t.txt"), "second");
 		Boot(false, usr2);
 		Assert.Equal("second", Last(Player.Run("_fileReadText(\"/usr2/t.txt\")\n")));
+	}
+
+	/// A program saved with a UTF-8 byte order mark loads and runs (the mark is not text).
+	[Fact]
+	public void ByteOrderMarkIsNotPartOfTheText() {
+		File.WriteAllText(Path.Combine(usr, "bom.ms"), "print \"bom ok\"\n", new System.Text.UTF8Encoding(true));
+		Boot();
+		Assert.EndsWith("bom ok", Player.Run("run \"bom\"\n").TrimEnd(']', '\n'));
 	}
 }

@@ -151,6 +151,19 @@ public class InputTests {
 		kb.ApplyLayout(layout, Object.FindObjectOfType<Shell>());
 		Assert.Equal("Q", a.GetComponentInChildren<TextMeshProUGUI>().text);
 		Assert.Contains("more than 4 key definitions found for key a", Player.Screen());
+
+		// a layout may leave a key only a label, and may turn the shift key into a plain key
+		layout = new ValMap();
+		layout["a"] = new ValMap { map = { [new ValString("label")] = new ValString("fn") } };
+		layout["shift"] = new ValMap { map = { [new ValString("text")] = new ValString("z") } };
+		kb.ApplyLayout(layout, Object.FindObjectOfType<Shell>());
+		Move(finger, 2, 10);
+		Move(finger, 0, 0.15f); Move(finger, 0, 0.02f);
+		Assert.Equal("Pressed", State(a));
+		Move(finger, 0, 10);
+		Move(finger, 2, 0.15f); Move(finger, 2, 0.02f); Move(finger, 2, 10);
+		Assert.Equal(0, kb.curUsageIdx);
+		Assert.Contains("]aAz", Player.Screen());
 	}
 
 	[Fact]

@@ -95,6 +95,10 @@ public class WindowTests {
 		adjuster.UpdateLayout();
 		Assert.Equal(1000f / 768, adjuster.canvases[0].scaleFactor, 4);
 		Assert.Equal(1500 / 2 - 1024 * 1000f / 768 / 2, cam.pixelRect.x, 2);
+
+		Screen.SetResolution(2048, 1129, false);	// 1.47, just under a half-integer, snaps to it
+		adjuster.UpdateLayout();
+		Assert.Equal(1.5f, adjuster.canvases[0].scaleFactor);
 	}
 
 	[Fact]
