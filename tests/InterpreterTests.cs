@@ -132,4 +132,11 @@ print [x == null, x or 0, 7 / 2, 2 ^ 10, -2 ^ 2, 1e20]
 		Make("print [1,2][5]\n").RunUntilDone();
 		Assert.Equal("Runtime Error: Index Error (index 5 out of range) [line 1]", errors[3]);
 	}
+
+	[Fact]
+	public void NegativeZeroAndMapKeysInAnyOrder() {
+		Make("print [-0, 0 * -1]\nk = {}\nk[{\"a\": 1, \"b\": 2}] = 5\nprint k[{\"b\": 2, \"a\": 1}]").RunUntilDone();
+		Assert.Empty(errors);
+		Assert.Equal(new[] { "[0, 0]", "5" }, output);
+	}
 }

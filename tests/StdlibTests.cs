@@ -110,4 +110,11 @@ print ""end""
 		Assert.Contains(HostInfo.info, lines);
 		Assert.Contains(Shell.instance.buildDate, lines);
 	}
+
+	[Fact]
+	public void SplitKeepsMaxCountWithEmptyDelimiter() {
+		var lines = new List<string>();
+		Run("print \"abcd\".split(\"\", 2)\nprint \"abc\".split(\"\")", lines);
+		Assert.Equal(new[] { "[\"a\", \"bcd\"]", "[\"a\", \"b\", \"c\"]" }, lines);
+	}
 }

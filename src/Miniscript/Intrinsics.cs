@@ -251,7 +251,7 @@ public static class Intrinsics {
 		f.code = (context, partialResult) => {
 			string s = context.GetLocalString("self", ""), delim = context.GetLocalString("delimiter", "");
 			int maxCount = context.GetLocalInt("maxCount", -1);
-			IEnumerable<string> parts = delim == "" ? s.Select(c => c.ToString())
+			IEnumerable<string> parts = delim == "" ? s.Select((c, i) => i == maxCount - 1 ? s.Substring(i) : c.ToString()).Take(maxCount > 0 ? maxCount : s.Length)
 				: maxCount > 0 ? s.Split(delim, maxCount) : s.Split(delim);
 			return new Intrinsic.Result(new ValList(parts.Select(p => (Value)new ValString(p)).ToList()));
 		};

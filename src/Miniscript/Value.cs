@@ -51,7 +51,7 @@ public class ValNumber : Value {
 	public static ValNumber Truth(bool b) { return b ? one : zero; }
 
 	public override string ToString(TAC.Machine vm) {
-		if (value % 1 == 0 && Math.Abs(value) < 1e15) return value.ToString("0", CultureInfo.InvariantCulture);
+		if (value % 1 == 0 && Math.Abs(value) < 1e15) return (value == 0 ? 0 : value).ToString("0", CultureInfo.InvariantCulture);
 		return value.ToString("G6", CultureInfo.InvariantCulture);
 	}
 	public override double DoubleValue() { return value; }
@@ -142,7 +142,7 @@ public class ValMap : Value {
 	public override bool BoolValue() { return map.Count > 0; }
 	public override int Hash() {
 		int h = map.Count;
-		foreach (var k in map.Keys.Take(8)) h = h * 31 + k.Hash();
+		foreach (var k in map.Keys) h ^= k.Hash();	// any key order: equal maps hash alike
 		return h;
 	}
 	public override double Equality(Value rhs) {
