@@ -12,20 +12,16 @@ public sealed class AudioClip : Object {
 
 	public delegate void PCMReaderCallback(float[] data);
 
-	public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-		Create(name, lengthSamples, channels, frequency, stream, null);
-	/// <summary>A clip of lengthSamples per channel; the reader (if any) fills it in chunks.</summary>
+	/// <summary>A clip of lengthSamples per channel; the reader fills it in chunks.</summary>
 	public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream, PCMReaderCallback pcmreadercallback) {
 		var c = new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
 		c.data = new float[lengthSamples * channels];
-		if (pcmreadercallback != null) {
-			var chunk = new float[4096 * channels];
-			for (int pos = 0; pos < c.data.Length; pos += chunk.Length) {
-				int n = Math.Min(chunk.Length, c.data.Length - pos);
-				if (n < chunk.Length) chunk = new float[n];
-				pcmreadercallback(chunk);
-				Array.Copy(chunk, 0, c.data, pos, n);
-			}
+		var chunk = new float[4096 * channels];
+		for (int pos = 0; pos < c.data.Length; pos += chunk.Length) {
+			int n = Math.Min(chunk.Length, c.data.Length - pos);
+			if (n < chunk.Length) chunk = new float[n];
+			pcmreadercallback(chunk);
+			Array.Copy(chunk, 0, c.data, pos, n);
 		}
 		return c;
 	}
@@ -36,17 +32,10 @@ public sealed class AudioClip : Object {
 		for (int i = 0; i < data.Length; i++) data[i] = start + i < this.data.Length ? this.data[start + i] : 0;
 		return true;
 	}
-	public bool SetData(float[] data, int offsetSamples) {
-		int start = offsetSamples * channels;
-		Array.Copy(data, 0, this.data, start, Math.Max(0, Math.Min(data.Length, this.data.Length - start)));
-		return true;
-	}
 }
 
-public class AudioBehaviour : Behaviour { }
-
 /// <summary>Plays by the clock: isPlaying holds for clip.length / |pitch| seconds, or while looping.</summary>
-public sealed class AudioSource : AudioBehaviour {
+public sealed class AudioSource : Behaviour {
 	public AudioClip clip { get; set; }
 	public float volume { get; set; } = 1;
 	public float panStereo { get; set; }
@@ -65,9 +54,6 @@ public sealed class AudioSource : AudioBehaviour {
 			if (!isPlaying) return 0;
 			int s = (int)(Elapsed * Math.Abs(pitch) * clip.frequency);
 			return clip.samples > 0 ? s % clip.samples : 0;
-		}
-		set {
-			if (clip != null && clip.frequency > 0 && pitch != 0) startTime = Time.realtimeSinceStartup - value / (float)clip.frequency / Math.Abs(pitch);
 		}
 	}
 

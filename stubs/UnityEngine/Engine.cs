@@ -23,7 +23,7 @@ public static class Engine {
 	/// <summary>Delivers the event to OnGUI (Event.current set) on the next Step.</summary>
 	public static void QueueEvent(Event e) { events.Enqueue(e); }
 
-	/// <summary>One frame: Start, Update, coroutines, LateUpdate, OnGUI per queued event, end-of-frame Destroy, scene load.</summary>
+	/// <summary>One frame: Start, Update, coroutines, OnGUI per queued event, end-of-frame Destroy, scene load.</summary>
 	public static void Step() {
 		Time.NextFrame();
 		Input.NextFrame();
@@ -36,7 +36,6 @@ public static class Engine {
 			if (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy) c.Stop();
 			else if (c.Ready) c.Run();
 		}
-		foreach (var b in behaviours.ToArray()) if (b.live && b.started) Send(b, "LateUpdate");
 		while (events.Count > 0) {
 			Event.current = events.Dequeue();
 			foreach (var b in behaviours.ToArray()) if (b.live) Send(b, "OnGUI");
@@ -49,7 +48,7 @@ public static class Engine {
 		KillDoomed();
 		if (!reloadScene) return;
 		reloadScene = false;
-		foreach (var g in objects.ToArray()) if (g.transform._parent == null && !g.keep) Kill(g);
+		foreach (var g in objects.ToArray()) if (g.transform._parent == null) Kill(g);
 		KillDoomed();
 		sceneBuilder?.Invoke();
 	}
@@ -124,7 +123,7 @@ public static class Engine {
 		return root;
 	}
 	static GameObject CloneTree(GameObject s, Dictionary<Object, Object> map, bool isRoot) {
-		var g = new GameObject(s.name) { tag = s.tag, layer = s.layer };
+		var g = new GameObject(s.name) { tag = s.tag };
 		g.activeSelfField = !isRoot && s.activeSelf;
 		if (s.transform is RectTransform) g.UseRect();
 		g.transform.CopyFrom(s.transform);
@@ -152,7 +151,7 @@ public static class Engine {
 		}
 	}
 	static bool Serialized(FieldInfo f) => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false)
-		&& (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && SerializableType(f.FieldType);
+		&& f.IsPublic && SerializableType(f.FieldType);
 	static bool SerializableType(Type t) {
 		if (t.IsArray) return SerializableType(t.GetElementType());
 		if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return SerializableType(t.GetGenericArguments()[0]);
@@ -182,8 +181,6 @@ public class Time {
 	public static float time { get; private set; }
 	public static float deltaTime { get; private set; }
 	public static float unscaledDeltaTime { get; private set; }
-	public static float unscaledTime => time;
-	public static float timeScale { get; set; } = 1;
 	public static int frameCount { get; private set; }
 	/// <summary>Seconds on the real clock, now.</summary>
 	public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
@@ -206,14 +203,9 @@ public class Debug {
 	public static void Log(object message) => System.Console.Error.WriteLine(message);
 	public static void Log(object message, Object context) => Log(message);
 	public static void LogWarning(object message) => Log("Warning: " + message);
-	public static void LogWarning(object message, Object context) => LogWarning(message);
 	public static void LogError(object message) => Log("Error: " + message);
-	public static void LogError(object message, Object context) => LogError(message);
 	public static void LogException(Exception exception) => Log("Exception: " + exception);
-	public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 }
-
-public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, WebGLPlayer = 17 }
 
 public class Application {
 	public static string absoluteURL { get; set; } = "";
@@ -226,11 +218,6 @@ public class Application {
 		}
 	}
 	public static int targetFrameRate { get; set; } = -1;
-	public static bool isMobilePlatform => false;
-	public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-	/// <summary>Set by Quit; the host may end its loop on it.</summary>
-	public static bool quitRequested;
-	public static void Quit() { quitRequested = true; }
 }
 
 public sealed class QualitySettings {
@@ -239,17 +226,10 @@ public sealed class QualitySettings {
 
 /// <summary>Preferences kept in memory.</summary>
 public class PlayerPrefs {
-	static readonly Dictionary<string, object> prefs = new Dictionary<string, object>();
-	public static string GetString(string key, string defaultValue = "") => prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+	static readonly Dictionary<string, string> prefs = new Dictionary<string, string>();
+	public static string GetString(string key, string defaultValue = "") => prefs.TryGetValue(key, out var s) ? s : defaultValue;
 	public static void SetString(string key, string value) { prefs[key] = value; }
-	public static int GetInt(string key, int defaultValue = 0) => prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-	public static void SetInt(string key, int value) { prefs[key] = value; }
-	public static float GetFloat(string key, float defaultValue = 0) => prefs.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-	public static void SetFloat(string key, float value) { prefs[key] = value; }
-	public static bool HasKey(string key) => prefs.ContainsKey(key);
-	public static void DeleteKey(string key) { prefs.Remove(key); }
 	public static void DeleteAll() { prefs.Clear(); }
-	public static void Save() { }
 }
 }
 

@@ -17,9 +17,6 @@ public class Input {
 
 	public static Vector3 mousePosition { get; set; }
 	public static Vector3 acceleration { get; set; }
-	public static Vector2 mouseScrollDelta { get; set; }
-	public static int touchCount => 0;
-	public static string inputString { get; set; } = "";
 
 	public static void SetKey(KeyCode k, bool isDown) {
 		if (isDown == held.Contains(k)) return;
@@ -34,7 +31,7 @@ public class Input {
 	}
 	internal static void Reset() {
 		held.Clear(); pendDown.Clear(); pendUp.Clear(); down.Clear(); up.Clear(); axes.Clear();
-		mousePosition = acceleration = Vector3.zero; mouseScrollDelta = Vector2.zero; inputString = "";
+		mousePosition = acceleration = Vector3.zero;
 	}
 
 	public static bool GetKey(KeyCode key) => held.Contains(key);
@@ -44,7 +41,6 @@ public class Input {
 	public static bool GetKeyDown(string name) => GetKeyDown(Code(name));
 	public static bool GetKeyUp(string name) => GetKeyUp(Code(name));
 	public static bool anyKey => held.Count > 0;
-	public static bool anyKeyDown => down.Count > 0;
 	public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
 	public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 	public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
@@ -54,7 +50,6 @@ public class Input {
 		if (axes.TryGetValue(axisName, out var v)) return v;
 		if (axisName == "Horizontal") return Dir(KeyCode.RightArrow, KeyCode.D) - Dir(KeyCode.LeftArrow, KeyCode.A);
 		if (axisName == "Vertical") return Dir(KeyCode.UpArrow, KeyCode.W) - Dir(KeyCode.DownArrow, KeyCode.S);
-		if (axisName == "Mouse ScrollWheel") return mouseScrollDelta.y;
 		return 0;
 	}
 	public static float GetAxis(string axisName) => GetAxisRaw(axisName);
@@ -97,10 +92,9 @@ public enum KeyCode {
 	JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3, JoystickButton4, JoystickButton5, JoystickButton6, JoystickButton7, JoystickButton8, JoystickButton9, JoystickButton10, JoystickButton11, JoystickButton12, JoystickButton13, JoystickButton14, JoystickButton15, JoystickButton16, JoystickButton17, JoystickButton18, JoystickButton19,
 }
 
-public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Ignore = 11, Used = 12 }
+public enum EventType { KeyDown = 4 }
 
-[Flags]
-public enum EventModifiers { None = 0, Shift = 1, Control = 2, Alt = 4, Command = 8, Numeric = 16, CapsLock = 32, FunctionKey = 64 }
+public enum EventModifiers { None = 0, Control = 2 }
 
 /// <summary>A GUI event; Event.current is set while OnGUI handles it.</summary>
 public sealed class Event {
@@ -110,17 +104,10 @@ public sealed class Event {
 	public char character { get; set; }
 	public EventModifiers modifiers { get; set; }
 	public Vector2 mousePosition { get; set; }
-	public bool shift => Has(EventModifiers.Shift);
-	public bool control => Has(EventModifiers.Control);
-	public bool alt => Has(EventModifiers.Alt);
-	public bool command => Has(EventModifiers.Command);
-	public bool functionKey => Has(EventModifiers.FunctionKey);
-	public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
-	bool Has(EventModifiers m) => (modifiers & m) != 0;
-	public void Use() { type = EventType.Used; }
+	public bool control => (modifiers & EventModifiers.Control) != 0;
 }
 
-public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
+public enum CursorLockMode { None = 0 }
 
 public class Cursor {
 	public static bool visible { get; set; } = true;

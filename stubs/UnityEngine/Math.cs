@@ -10,24 +10,13 @@ public struct Vector2 {
 	public static Vector2 zero => new Vector2(0, 0);
 	public float magnitude => (float)Math.Sqrt(x * x + y * y);
 	public float sqrMagnitude => x * x + y * y;
-	public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 	public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
 	public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
 	public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 	public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
 	public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 	public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-	public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-	public override string ToString() => ToString("F2");
-	public string ToString(string format) => Mathf.Join(format, x, y);
-}
-
-public struct Vector2Int {
-	public int x, y;
-	public Vector2Int(int x, int y) { this.x = x; this.y = y; }
-	public static Vector2Int zero => new Vector2Int(0, 0);
-	public static implicit operator Vector2(Vector2Int v) => new Vector2(v.x, v.y);
-	public override string ToString() => "(" + x + ", " + y + ")";
+	public override string ToString() => Mathf.Join("F2", x, y);
 }
 
 public struct Vector3 {
@@ -37,7 +26,6 @@ public struct Vector3 {
 	public static Vector3 zero => new Vector3(0, 0, 0);
 	public static Vector3 one => new Vector3(1, 1, 1);
 	public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
-	public float sqrMagnitude => x * x + y * y + z * z;
 	public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 	public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 	public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
@@ -45,9 +33,6 @@ public struct Vector3 {
 	public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 	public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 	public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-	public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-	public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
-	public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 	public override string ToString() => ToString("F2");
 	public string ToString(string format) => Mathf.Join(format, x, y, z);
 }
@@ -68,11 +53,9 @@ public struct Color {
 	public static Color black => new Color(0, 0, 0);
 	public static Color gray => new Color(.5f, .5f, .5f);
 	public static Color red => new Color(1, 0, 0);
-	public static Color green => new Color(0, 1, 0);
 	public static Color blue => new Color(0, 0, 1);
 	public static Color clear => new Color(0, 0, 0, 0);
 	public static Color Lerp(Color a, Color b, float t) { t = Mathf.Clamp01(t); return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t); }
-	public static Color operator *(Color a, Color b) => new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
 	public static bool operator ==(Color x, Color y) => Math.Abs(x.r - y.r) < 1e-5f && Math.Abs(x.g - y.g) < 1e-5f && Math.Abs(x.b - y.b) < 1e-5f && Math.Abs(x.a - y.a) < 1e-5f;
 	public static bool operator !=(Color x, Color y) => !(x == y);
 	public override string ToString() => "RGBA" + Mathf.Join("F3", r, g, b, a);
@@ -120,18 +103,14 @@ public struct Rect {
 	public float width { get; set; }
 	public float height { get; set; }
 	public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-	public float xMin { get => x; set { float m = xMax; x = value; width = m - x; } }
-	public float yMin { get => y; set { float m = yMax; y = value; height = m - y; } }
-	public float xMax { get => x + width; set => width = value - x; }
-	public float yMax { get => y + height; set => height = value - y; }
+	public float xMin => x;
+	public float yMin => y;
+	public float xMax => x + width;
+	public float yMax => y + height;
 	public float left => x;
 	public float top => y;
-	public Vector2 min { get => new Vector2(xMin, yMin); set { xMin = value.x; yMin = value.y; } }
-	public Vector2 max { get => new Vector2(xMax, yMax); set { xMax = value.x; yMax = value.y; } }
-	public Vector2 center => new Vector2(x + width / 2, y + height / 2);
+	public Vector2 min => new Vector2(x, y);
 	public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
-	public static bool operator ==(Rect a, Rect b) => a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;
-	public static bool operator !=(Rect a, Rect b) => !(a == b);
 	public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
 }
 
@@ -139,7 +118,6 @@ public struct Bounds {
 	public Vector3 center { get; set; }
 	public Vector3 extents { get; set; }
 	public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * .5f; }
-	public Vector3 size => extents * 2;
 	public Vector3 min => center - extents;
 	public Vector3 max => center + extents;
 	public Vector3 ClosestPoint(Vector3 p) => Vector3.Min(Vector3.Max(p, min), max);
@@ -151,15 +129,12 @@ public struct Mathf {
 	public const float Rad2Deg = 1F / Deg2Rad;
 	public static float Abs(float f) => Math.Abs(f);
 	public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-	public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
 	public static float Clamp01(float value) => Clamp(value, 0, 1);
 	/// <summary>Rounds halves to even, as the engine does.</summary>
 	public static float Round(float f) => (float)Math.Round(f);
 	public static int RoundToInt(float f) => (int)Math.Round(f);
 	public static float Min(float a, float b) => a < b ? a : b;
-	public static int Min(int a, int b) => a < b ? a : b;
 	public static float Max(float a, float b) => a > b ? a : b;
-	public static int Max(int a, int b) => a > b ? a : b;
 	public static float Floor(float f) => (float)Math.Floor(f);
 	public static int FloorToInt(float f) => (int)Math.Floor(f);
 	public static float Sqrt(float f) => (float)Math.Sqrt(f);

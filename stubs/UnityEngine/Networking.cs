@@ -11,11 +11,10 @@ namespace UnityEngine {
 public class WWWForm {
 	internal readonly MultipartFormDataContent content = new MultipartFormDataContent();
 	public void AddField(string fieldName, string value) { content.Add(new StringContent(value ?? ""), fieldName); }
-	public void AddBinaryData(string fieldName, byte[] contents) => AddBinaryData(fieldName, contents, fieldName + ".dat");
-	public void AddBinaryData(string fieldName, byte[] contents, string fileName) {
+	public void AddBinaryData(string fieldName, byte[] contents) {
 		var part = new ByteArrayContent(contents);
 		part.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/octet-stream");
-		content.Add(part, fieldName, fileName);
+		content.Add(part, fieldName, fieldName + ".dat");
 	}
 	public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = content.Headers.ContentType.ToString() };
 }
@@ -24,13 +23,12 @@ public class WWWForm {
 namespace UnityEngine.Networking {
 public class DownloadHandler {
 	public byte[] data { get; internal set; }
-	public string text => data == null ? null : Encoding.UTF8.GetString(data);
 }
 public sealed class DownloadHandlerBuffer : DownloadHandler { }
 
 public class UnityWebRequestAsyncOperation : AsyncOperation {
 	public UnityWebRequest webRequest { get; internal set; }
-	public override bool isDone { get => webRequest.isDone; internal set { } }
+	public override bool isDone => webRequest.isDone;
 }
 
 /// <summary>A request run on a Task; isDone polls it.</summary>

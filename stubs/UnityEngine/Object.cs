@@ -24,23 +24,13 @@ public class Object {
 
 	/// <summary>Destroys the object at the end of the frame.</summary>
 	public static void Destroy(Object obj) { if (Alive(obj)) Engine.doomed.Add(obj); }
-	public static void DestroyImmediate(Object obj) => Engine.Kill(obj);
-	public static void DontDestroyOnLoad(Object target) {
-		var g = target as GameObject ?? (target as Component)?.gameObject;
-		if (g != null) g.transform.root.gameObject.keep = true;
-	}
 
-	public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
 	/// <summary>Clones a GameObject hierarchy (or a component's GameObject, returning the matching component).</summary>
 	public static T Instantiate<T>(T original, Transform parent) where T : Object {
 		if (original is GameObject g) return (T)(Object)Engine.Clone(g, parent, out _);
-		if (original is Component c) {
-			Engine.Clone(c.gameObject, parent, out var map);
-			return (T)map[c];
-		}
-		var copy = (T)original.MemberwiseClone();
-		if (copy is Texture2D t) t.pix = (Color32[])t.pix.Clone();
-		return copy;
+		var c = original as Component;
+		Engine.Clone(c.gameObject, parent, out var map);
+		return (T)map[c];
 	}
 
 	public static T FindObjectOfType<T>() where T : Object {
@@ -60,12 +50,10 @@ public class Object {
 
 public sealed class GameObject : Object {
 	internal readonly List<Component> components = new List<Component>();
-	internal bool activeSelfField = true, dying, keep;
+	internal bool activeSelfField = true, dying;
 	Transform _transform;
 	public string tag = "Untagged";
-	public int layer;
 
-	public GameObject() : this("New Game Object") { }
 	public GameObject(string name) {
 		this.name = name;
 		_transform = new Transform { go = this };
@@ -81,8 +69,7 @@ public sealed class GameObject : Object {
 	public bool activeSelf => activeSelfField;
 	public bool activeInHierarchy => activeSelfField && !dying && !destroyed
 		&& (_transform._parent == null || _transform._parent.gameObject.activeInHierarchy);
-	public bool active { get => activeSelfField; set => SetActive(value); }
-	public bool CompareTag(string t) => tag == t;
+	public bool active => activeSelfField;
 
 	/// <summary>Activates or deactivates; OnEnable/OnDisable (and Awake on first activation) run down the hierarchy.</summary>
 	public void SetActive(bool value) {
@@ -102,7 +89,7 @@ public sealed class GameObject : Object {
 		if (type == typeof(Transform)) return _transform;
 		if (type == typeof(RectTransform)) return UseRect();
 		foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-			if (r.requiredType != null && GetComponent(r.requiredType) == null) AddComponent(r.requiredType);
+			if (GetComponent(r.requiredType) == null) AddComponent(r.requiredType);
 		var c = Attach(type);
 		(c as Behaviour)?.Refresh();
 		return c;
@@ -137,14 +124,8 @@ public sealed class GameObject : Object {
 		foreach (var c in components) if (type.IsInstanceOfType(c)) return c;
 		return null;
 	}
-	public T[] GetComponents<T>() {
-		var r = new List<T>();
-		foreach (var c in components) if (c is T t) r.Add(t);
-		return r.ToArray();
-	}
-	public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 	/// <summary>Called on an inactive object, the search takes in its inactive parts (Shell opens the editor so).</summary>
-	public T GetComponentInChildren<T>(bool includeInactive) => Search<T>(includeInactive || !activeInHierarchy);
+	public T GetComponentInChildren<T>(bool includeInactive = false) => Search<T>(includeInactive || !activeInHierarchy);
 	T Search<T>(bool includeInactive) {
 		if (includeInactive || activeInHierarchy) {
 			foreach (var c in components) if (c is T t) return t;
@@ -155,15 +136,15 @@ public sealed class GameObject : Object {
 		}
 		return default;
 	}
-	public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
+	public T[] GetComponentsInChildren<T>() {
 		var r = new List<T>();
-		Collect(r, includeInactive);
+		Collect(r);
 		return r.ToArray();
 	}
-	void Collect<T>(List<T> r, bool includeInactive) {
-		if (!includeInactive && !activeInHierarchy) return;
+	void Collect<T>(List<T> r) {
+		if (!activeInHierarchy) return;
 		foreach (var c in components) if (c is T t) r.Add(t);
-		foreach (var ch in _transform.children) ch.gameObject.Collect(r, includeInactive);
+		foreach (var ch in _transform.children) ch.gameObject.Collect(r);
 	}
 	public T GetComponentInParent<T>() {
 		for (var t = _transform; t != null; t = t._parent) {
@@ -171,11 +152,6 @@ public sealed class GameObject : Object {
 			foreach (var c in t.gameObject.components) if (c is T r) return r;
 		}
 		return default;
-	}
-
-	public static GameObject Find(string name) {
-		foreach (var g in Engine.objects) if (g.name == name && g.activeInHierarchy) return g;
-		return null;
 	}
 }
 
@@ -186,15 +162,10 @@ public class Component : Object {
 	public Component renderer => go.GetComponent<Renderer>();
 	public override string name { get => go?.name; set { if (go != null) go.name = value; } }
 	public string tag { get => go.tag; set => go.tag = value; }
-	public bool CompareTag(string t) => go.tag == t;
 	public T GetComponent<T>() => go.GetComponent<T>();
-	public Component GetComponent(Type type) => go.GetComponent(type);
-	public T[] GetComponents<T>() => go.GetComponents<T>();
-	public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>(false);
-	public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
+	public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
 	public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-	public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>(false);
-	public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
+	public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
 }
 
 public class Behaviour : Component {
@@ -230,13 +201,9 @@ public class MonoBehaviour : Behaviour {
 		c.Run();
 		return c;
 	}
-	public void StopCoroutine(Coroutine c) { if (c != null) c.Stop(); }
-	public void StopAllCoroutines() {
-		foreach (var c in Engine.coroutines.ToArray()) if (c.owner == this) c.Stop();
-	}
 }
 
-public class Transform : Component, IEnumerable {
+public class Transform : Component {
 	internal Transform _parent;
 	internal readonly List<Transform> children = new List<Transform>();
 	public Vector3 localPosition { get; set; }
@@ -254,7 +221,6 @@ public class Transform : Component, IEnumerable {
 	static Vector3 Div(Vector3 a, Vector3 b) => new Vector3(b.x == 0 ? a.x : a.x / b.x, b.y == 0 ? a.y : a.y / b.y, b.z == 0 ? a.z : a.z / b.z);
 
 	public Transform parent { get => _parent; set => SetParent(value, true); }
-	public Transform root => _parent == null ? this : _parent.root;
 	public int childCount => children.Count;
 	public Transform GetChild(int index) => children[index];
 	public void SetParent(Transform p) => SetParent(p, true);
@@ -279,7 +245,6 @@ public class Transform : Component, IEnumerable {
 		}
 		return t;
 	}
-	public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
 	internal virtual void CopyFrom(Transform s) {
 		localPosition = s.localPosition; localScale = s.localScale; localEulerAngles = s.localEulerAngles;
@@ -293,28 +258,24 @@ public sealed class RectTransform : Transform {
 		set => localPosition = new Vector3(value.x, value.y, localPosition.z);
 	}
 	public Vector2 sizeDelta { get; set; }
-	public Vector2 anchorMin { get; set; } = new Vector2(.5f, .5f);
-	public Vector2 anchorMax { get; set; } = new Vector2(.5f, .5f);
-	public Vector2 pivot { get; set; } = new Vector2(.5f, .5f);
-	/// <summary>The local rectangle: sizeDelta placed around the pivot.</summary>
-	public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
+	/// <summary>The local rectangle: sizeDelta centred on the position.</summary>
+	public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
 	internal override void CopyFrom(Transform s) {
 		base.CopyFrom(s);
-		if (s is RectTransform r) { sizeDelta = r.sizeDelta; anchorMin = r.anchorMin; anchorMax = r.anchorMax; pivot = r.pivot; }
+		if (s is RectTransform r) sizeDelta = r.sizeDelta;
 	}
 }
 
-public class YieldInstruction { }
-public sealed class WaitForSeconds : YieldInstruction {
+public sealed class WaitForSeconds {
 	internal float seconds;
 	public WaitForSeconds(float seconds) { this.seconds = seconds; }
 }
-public class AsyncOperation : YieldInstruction {
-	public virtual bool isDone { get; internal set; }
+public abstract class AsyncOperation {
+	public abstract bool isDone { get; }
 }
 
 /// <summary>A running routine: a stack of iterators (a yielded IEnumerator runs nested).</summary>
-public sealed class Coroutine : YieldInstruction {
+public sealed class Coroutine {
 	internal MonoBehaviour owner;
 	readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 	object wait;
@@ -357,5 +318,4 @@ public sealed class RequireComponent : Attribute {
 public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
 public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
 public sealed class HideInInspector : Attribute { }
-public sealed class SerializeField : Attribute { }
 }

@@ -1,21 +1,18 @@
 // Stand-in for the game engine's screen, display and camera: sizes and rect arithmetic; nothing is drawn.
-using System;
 
 namespace UnityEngine {
 
 public struct Resolution {
 	public int width { get; set; }
 	public int height { get; set; }
-	public int refreshRate { get; set; }
 }
 public struct RefreshRate {
-	public uint numerator, denominator;
-	public double value => denominator == 0 ? 0 : (double)numerator / denominator;
+	public double value;
 }
 public struct DisplayInfo {
 	public RefreshRate refreshRate;
 }
-public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
+public enum ScreenOrientation { LandscapeLeft = 3 }
 
 /// <summary>A 1024x768 window (until SetResolution) on a 1920x1080 desktop.</summary>
 public sealed class Screen {
@@ -24,20 +21,16 @@ public sealed class Screen {
 	public static int height { get; private set; } = 768;
 	public static float dpi => 96;
 	public static bool fullScreen { get; set; }
-	public static Resolution currentResolution => new Resolution { width = DesktopW, height = DesktopH, refreshRate = 60 };
-	public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+	public static Resolution currentResolution => new Resolution { width = DesktopW, height = DesktopH };
+	public static ScreenOrientation orientation => ScreenOrientation.LandscapeLeft;
 	public static Rect[] cutouts => new Rect[0];
 	public static Rect safeArea => new Rect(0, 0, width, height);
-	public static Vector2Int mainWindowPosition { get; set; }
-	public static DisplayInfo mainWindowDisplayInfo => new DisplayInfo {
-		refreshRate = new RefreshRate { numerator = 60, denominator = 1 } };
-	public static void SetResolution(int width, int height, bool fullscreen) {
+	public static Vector2 mainWindowPosition => Vector2.zero;
+	public static DisplayInfo mainWindowDisplayInfo => new DisplayInfo { refreshRate = new RefreshRate { value = 60 } };
+	public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate = 0) {
 		Screen.width = width; Screen.height = height; fullScreen = fullscreen;
 	}
-	public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) => SetResolution(width, height, fullscreen);
-	internal static void Reset() {
-		width = 1024; height = 768; fullScreen = false; orientation = ScreenOrientation.LandscapeLeft; mainWindowPosition = Vector2Int.zero;
-	}
+	internal static void Reset() { width = 1024; height = 768; fullScreen = false; }
 }
 
 public class Display {
@@ -51,13 +44,12 @@ public sealed class Camera : Behaviour {
 	/// <summary>The first enabled camera tagged "MainCamera".</summary>
 	public static Camera main {
 		get {
-			foreach (var b in Engine.behaviours) if (b is Camera c && c.enabled && c.gameObject.activeInHierarchy && c.CompareTag("MainCamera")) return c;
+			foreach (var b in Engine.behaviours) if (b is Camera c && c.enabled && c.gameObject.activeInHierarchy && c.tag == "MainCamera") return c;
 			return null;
 		}
 	}
 	public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 	public float orthographicSize { get; set; } = 5;
-	public bool orthographic { get; set; } = true;
 	public int cullingMask { get; set; } = -1;
 	public RenderTexture targetTexture { get; set; }
 
@@ -70,7 +62,6 @@ public sealed class Camera : Behaviour {
 	public int pixelHeight => Mathf.RoundToInt(pixelRect.height);
 	public int scaledPixelWidth => pixelWidth;
 	public int scaledPixelHeight => pixelHeight;
-	public float aspect => pixelHeight == 0 ? 1 : (float)pixelWidth / pixelHeight;
 
 	public Vector3 ViewportToScreenPoint(Vector3 p) { var r = pixelRect; return new Vector3(r.x + p.x * r.width, r.y + p.y * r.height, p.z); }
 	public void Render() { }

@@ -4,9 +4,9 @@ using StbImageSharp;
 
 namespace UnityEngine {
 
-public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
-public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+public enum FilterMode { Point = 0, Bilinear = 1 }
+public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+public enum TextureFormat { ARGB32 = 5 }
 public enum SpriteMeshType { FullRect = 0, Tight = 1 }
 
 public class Texture : Object {
@@ -20,18 +20,13 @@ public class Texture : Object {
 /// <summary>Real pixels, bottom row first.</summary>
 public sealed class Texture2D : Texture {
 	internal Color32[] pix;
-	public TextureFormat format { get; private set; }
-	public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-	public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) {
-		format = textureFormat;
-		Reinitialize(width, height);
-	}
+	public Texture2D(int width, int height) { Reinitialize(width, height); }
+	public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
 	public bool Reinitialize(int width, int height) {
 		this.width = width; this.height = height;
 		pix = new Color32[width * height];
 		return true;
 	}
-	public bool Resize(int width, int height) => Reinitialize(width, height);
 
 	int Index(int x, int y) {
 		if (wrapMode == TextureWrapMode.Repeat) { x = Mod(x, width); y = Mod(y, height); }
@@ -44,26 +39,9 @@ public sealed class Texture2D : Texture {
 	public void SetPixel(int x, int y, Color color) {
 		if (x >= 0 && y >= 0 && x < width && y < height) pix[y * width + x] = color;
 	}
-	public Color[] GetPixels() => GetPixels(0, 0, width, height);
-	public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight) {
-		var r = new Color[blockWidth * blockHeight];
-		for (int j = 0; j < blockHeight; j++)
-			for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = pix[(y + j) * width + x + i];
-		return r;
-	}
 	public Color32[] GetPixels32() => (Color32[])pix.Clone();
-	public void SetPixels(Color[] colors) => SetPixels(0, 0, width, height, colors);
-	public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors) {
-		for (int j = 0; j < blockHeight; j++)
-			for (int i = 0; i < blockWidth; i++) pix[(y + j) * width + x + i] = colors[j * blockWidth + i];
-	}
-	public void SetPixels32(Color32[] colors) => SetPixels32(colors, 0);
 	public void SetPixels32(Color32[] colors, int miplevel) => Array.Copy(colors, pix, Math.Min(colors.Length, pix.Length));
-	public void SetPixels32(int x, int y, int blockWidth, int blockHeight, Color32[] colors) {
-		for (int j = 0; j < blockHeight; j++) Array.Copy(colors, j * blockWidth, pix, (y + j) * width + x, blockWidth);
-	}
 	public void Apply() { }
-	public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
 
 	/// <summary>Copies from the active render target: nothing is rendered, so the pixels become blank.</summary>
 	public void ReadPixels(Rect source, int destX, int destY) {
@@ -83,7 +61,6 @@ public sealed class Texture2D : Texture {
 		}
 		return true;
 	}
-	public bool LoadImage(byte[] data, bool markNonReadable) => LoadImage(data);
 }
 
 public class RenderTexture : Texture {
@@ -96,17 +73,11 @@ public sealed class Sprite : Object {
 	public Rect rect { get; private set; }
 	/// <summary>Pivot in pixels from the rect's corner.</summary>
 	public Vector2 pivot { get; private set; }
-	public float pixelsPerUnit { get; private set; }
-	public Vector4 border { get; private set; }
-	/// <summary>Local bounds in world units, around the pivot.</summary>
-	public Bounds bounds => new Bounds(new Vector3((rect.width / 2 - pivot.x) / pixelsPerUnit, (rect.height / 2 - pivot.y) / pixelsPerUnit, 0),
-		new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
 
 	/// <summary>pivot is normalized (0-1) within rect.</summary>
-	public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100) =>
-		Create(texture, rect, pivot, pixelsPerUnit, 0, SpriteMeshType.Tight, Vector4.zero);
-	public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border) =>
-		new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, border = border };
+	public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100, uint extrude = 0,
+		SpriteMeshType meshType = SpriteMeshType.Tight, Vector4 border = default) =>
+		new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height) };
 }
 
 public class Shader : Object {
@@ -114,16 +85,13 @@ public class Shader : Object {
 }
 
 public class Material : Object {
-	public Shader shader { get; set; }
 	public Texture mainTexture { get; set; }
-	public Color color { get; set; } = Color.white;
-	public Material(Shader shader) { this.shader = shader; }
-	public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; color = source.color; }
+	public Material(Shader shader) { }
 }
 
+/// <summary>Nothing is drawn, so the values set are dropped.</summary>
 public sealed class MaterialPropertyBlock {
-	public readonly System.Collections.Generic.Dictionary<string, object> values = new System.Collections.Generic.Dictionary<string, object>();
-	public void SetColor(string name, Color value) { values[name] = value; }
+	public void SetColor(string name, Color value) { }
 }
 
 public sealed class Mesh : Object {
@@ -132,15 +100,8 @@ public sealed class Mesh : Object {
 	public Vector2[] uv { get; set; }
 	public Color[] colors { get; set; }
 	public Rendering.IndexFormat indexFormat { get; set; }
-	public Bounds bounds { get; set; }
-	readonly System.Collections.Generic.Dictionary<int, Vector4[]> uvs = new System.Collections.Generic.Dictionary<int, Vector4[]>();
-	public void RecalculateBounds() {
-		if (vertices == null || vertices.Length == 0) { bounds = default; return; }
-		Vector3 lo = vertices[0], hi = vertices[0];
-		foreach (var v in vertices) { lo = Vector3.Min(lo, v); hi = Vector3.Max(hi, v); }
-		bounds = new Bounds((lo + hi) * .5f, hi - lo);
-	}
-	public void SetUVs(int channel, Vector4[] uvs) { this.uvs[channel] = uvs; }
+	public void RecalculateBounds() { }
+	public void SetUVs(int channel, Vector4[] uvs) { }
 }
 
 public sealed class MeshFilter : Component {
@@ -149,12 +110,10 @@ public sealed class MeshFilter : Component {
 }
 
 public class Renderer : Component {
-	public bool enabled { get; set; } = true;
 	public Material material { get; set; }
 	public int sortingLayerID { get; set; }
 	public int sortingOrder { get; set; }
-	public MaterialPropertyBlock propertyBlock;
-	public void SetPropertyBlock(MaterialPropertyBlock properties) { propertyBlock = properties; }
+	public void SetPropertyBlock(MaterialPropertyBlock properties) { }
 }
 public sealed class SpriteRenderer : Renderer {
 	public Sprite sprite { get; set; }
@@ -163,7 +122,6 @@ public sealed class SpriteRenderer : Renderer {
 public class MeshRenderer : Renderer { }
 
 public class Collider : Component {
-	public bool enabled { get; set; } = true;
 	public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 	/// <summary>The point of the collider nearest to position (position itself when inside).</summary>
 	public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);

@@ -6,14 +6,9 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine {
 
-public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
-
+/// <summary>A screen-space overlay canvas.</summary>
 public sealed class Canvas : Behaviour {
-	public RenderMode renderMode { get; set; }
-	public Camera worldCamera { get; set; }
-	public float scaleFactor { get; set; } = 1;
-	/// <summary>The screen, or the camera's pixel rect when the canvas draws through a camera.</summary>
-	public Rect pixelRect => renderMode != RenderMode.ScreenSpaceOverlay && worldCamera != null ? worldCamera.pixelRect : new Rect(0, 0, Screen.width, Screen.height);
+	public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
 }
 
 /// <summary>Rect arithmetic: a rect transform's rect placed at its world position, scaled by lossyScale.</summary>
@@ -25,52 +20,32 @@ public sealed class RectTransformUtility {
 	}
 	public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) =>
 		ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && rect.rect.Contains(local);
-	public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
 }
 }
 
 namespace UnityEngine.Events {
 public delegate void UnityAction();
-public delegate void UnityAction<T0>(T0 arg0);
 public abstract class UnityEventBase { }
 /// <summary>Calls its listeners in the order they were added.</summary>
 [Serializable]
 public class UnityEvent : UnityEventBase {
 	readonly List<UnityAction> calls = new List<UnityAction>();
 	public void AddListener(UnityAction call) { calls.Add(call); }
-	public void RemoveListener(UnityAction call) { calls.Remove(call); }
-	public void RemoveAllListeners() { calls.Clear(); }
 	public void Invoke() { foreach (var c in calls.ToArray()) c(); }
 }
 [Serializable]
-public abstract class UnityEvent<T0> : UnityEventBase {
-	readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-	public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-	public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
-	public void RemoveAllListeners() { calls.Clear(); }
-	public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
-}
+public abstract class UnityEvent<T0> : UnityEventBase { }
 }
 
 namespace UnityEngine.EventSystems {
-public abstract class UIBehaviour : MonoBehaviour { }
-public class EventSystem : UIBehaviour {
+public class EventSystem : MonoBehaviour {
 	public static EventSystem current { get; set; }
 	public GameObject currentSelectedGameObject { get; private set; }
 	public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
 	void OnEnable() { if (current == null) current = this; }
 	void OnDisable() { if (current == this) current = null; }
 }
-public abstract class AbstractEventData {
-	public bool used { get; private set; }
-	public void Use() { used = true; }
-}
-public class BaseEventData : AbstractEventData {
-	public BaseEventData(EventSystem eventSystem) { }
-	public GameObject selectedObject { get; set; }
-}
-public class PointerEventData : BaseEventData {
-	public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+public class PointerEventData {
 	public Vector2 position { get; set; }
 	public Camera pressEventCamera { get; set; }
 }
@@ -81,42 +56,36 @@ public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventDa
 }
 
 namespace UnityEngine.UI {
-public abstract class Graphic : UIBehaviour {
+public abstract class Graphic : MonoBehaviour {
 	public virtual Color color { get; set; } = Color.white;
-	public RectTransform rectTransform => transform as RectTransform;
 }
-public abstract class MaskableGraphic : Graphic { }
-public class Image : MaskableGraphic {
+public class Image : Graphic {
 	public Sprite sprite { get; set; }
 }
 public struct ColorBlock {
 	public Color normalColor { get; set; }
-	public Color highlightedColor { get; set; }
-	public Color pressedColor { get; set; }
-	public Color selectedColor { get; set; }
 	public Color disabledColor { get; set; }
 }
-public class Selectable : UIBehaviour {
+public class Selectable : MonoBehaviour {
 	public bool interactable { get; set; } = true;
 	public ColorBlock colors { get; set; }
-	public Graphic targetGraphic { get; set; }
 	public void Select() { if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject); }
 }
 public class Button : Selectable {
 	public class ButtonClickedEvent : UnityEvent { }
 	public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 }
-public class CanvasScaler : UIBehaviour {
+public class CanvasScaler : MonoBehaviour {
 	public float scaleFactor { get; set; } = 1;
 }
-public class ScrollRect : UIBehaviour {
+public class ScrollRect : MonoBehaviour {
 	public float scrollSensitivity { get; set; } = 1;
 	public float verticalNormalizedPosition { get; set; }
 }
 }
 
 namespace TMPro {
-public abstract class TMP_Text : UnityEngine.UI.MaskableGraphic {
+public abstract class TMP_Text : UnityEngine.UI.Graphic {
 	public virtual string text { get; set; }
 	public float fontSize { get; set; } = 36;
 	/// <summary>An estimate: 0.6 em per character of the longest line.</summary>
@@ -127,8 +96,7 @@ public abstract class TMP_Text : UnityEngine.UI.MaskableGraphic {
 			return n * fontSize * .6f;
 		}
 	}
-	public virtual float preferredHeight => (text ?? "").Split('\n').Length * fontSize * 1.2f;
-	public virtual void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false) { }
+	public virtual void ForceMeshUpdate() { }
 }
 public class TextMeshProUGUI : TMP_Text { }
 public class TMP_InputField : UnityEngine.UI.Selectable {
@@ -137,12 +105,11 @@ public class TMP_InputField : UnityEngine.UI.Selectable {
 }
 
 namespace UnityEngine.XR {
-public enum XRNode { LeftEye = 0, RightEye = 1, CenterEye = 2, Head = 3, LeftHand = 4, RightHand = 5, GameController = 6 }
-public enum InputDeviceRole : uint { Unknown = 0, Generic = 1, LeftHanded = 2, RightHanded = 3, GameController = 4 }
+public enum XRNode { LeftHand = 4 }
+public enum InputDeviceRole : uint { Unknown = 0 }
 public struct InputDevice {
 	public string name { get; }
 	public InputDeviceRole role { get; }
-	public bool isValid => false;
 	public bool SendHapticImpulse(uint channel, float amplitude, float duration = 1.0f) => false;
 }
 /// <summary>No XR hardware: no device is ever found.</summary>
