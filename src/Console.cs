@@ -18,6 +18,7 @@ public class Console : MonoBehaviour {
 	string input = "";
 	int caret;			// index in input of the insertion point
 	int startPos;		// screen position (see LinearPos) where the input begins
+	string prompt = "";	// what stood before the input on its row
 
 	protected void OnGUI() {
 		var e = Event.current;
@@ -53,7 +54,7 @@ public class Console : MonoBehaviour {
 
 	void HandleChar(char c) {
 		if (c == (char)3) {
-			if (controlCHandler == null || !controlCHandler()) keyBuffer.Enqueue(c);
+			if ((controlCHandler == null || !controlCHandler()) && !inputInProgress) keyBuffer.Enqueue(c);
 			return;
 		}
 		if (!inputInProgress) {
@@ -126,7 +127,9 @@ public class Console : MonoBehaviour {
 		inputInProgress = true;
 		input = "";
 		caret = 0;
-		startPos = LinearPos(display.GetCursor());
+		var cursor = display.GetCursor();
+		prompt = display.GetRowText(cursor.row).Substring(0, cursor.col);
+		startPos = LinearPos(cursor);
 		while (inputInProgress && keyBuffer.Count > 0) HandleChar(keyBuffer.Dequeue());
 	}
 
@@ -137,6 +140,20 @@ public class Console : MonoBehaviour {
 		if (inputInProgress) SetCaretPos(input.Length);
 		inputInProgress = false;
 		input = "";
+	}
+
+	/// <summary>
+	/// Prints other output while a line is being input: below the input, which then starts
+	/// again (after its prompt) on the row after the output.
+	/// </summary>
+	public void PrintBelowInput(string s) {
+		SetCaretPos(input.Length);
+		if (display.GetCursor().col != 0) display.NextLine();
+		display.Print(s);
+		if (display.GetCursor().col != 0) display.NextLine();
+		display.Print(prompt);
+		startPos = LinearPos(display.GetCursor());
+		Redraw();
 	}
 
 	public bool InputInProgress() {

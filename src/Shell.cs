@@ -427,7 +427,7 @@ public class Shell : MonoBehaviour {
 		if (stackList == null) stackList = Intrinsics.StackList(interpreter.vm);
 
 		SourceLoc loc = null;
-		if (interpreter.vm != null) {
+		if (interpreter.Running()) {
 			foreach (var sourceLoc in interpreter.vm.GetStack()) {
 				loc = sourceLoc;
 				if (loc != null) break;
@@ -522,6 +522,7 @@ public class Shell : MonoBehaviour {
 	/// <param name="lineBreak">If true, print an end-of-line after the text.</param>
 	public void PrintLine(string line, bool lineBreak = true) {
 		TextDisplay display = DefaultTextDisplay();
+		if (console.InputInProgress()) { console.PrintBelowInput(line + (lineBreak ? display.delimiter : "")); return; }
 		display.Print(line);
 		if (lineBreak) display.Print(display.delimiter);
 	}

@@ -31,4 +31,23 @@ public class ShellTests {
 		Player.Run("load \"three\"\n");
 		Assert.Equal((0, 0), (editor.caretPosition.line, editor.caretPosition.offset));
 	}
+
+	[Fact]
+	public void OutputDuringLineInputGoesBelowTheInput() {
+		Player.Run("print 1");
+		Shell.instance.PrintLine("Warning: from C#");
+		Assert.Equal("]print 1\nWarning: from C#\n]print 1+2\n3\n]", Player.Run("+2\n"));
+	}
+
+	[Fact]
+	public void ControlCAtAnIdlePromptNamesNoLine() {
+		Assert.Equal("]BREAK\n]x = 1\n]BREAK\n]", Player.Run("\x03x = 1\n\x03"));
+	}
+
+	[Fact]
+	public void RefusedControlCAtThePromptIsDropped() {
+		Player.Run("env.bootOpts = {\"controlC\": 0}\n\x03");
+		Assert.Empty(Shell.instance.console.keyBuffer);		// (queued, the next prompt looped on it)
+		Assert.EndsWith("]print 5\n5\n]", Player.Run("print 5\n"));
+	}
 }
