@@ -127,6 +127,7 @@ public class Console : MonoBehaviour {
 		inputInProgress = true;
 		input = "";
 		caret = 0;
+		if (display.GetCursor().col >= display.cols) display.NextLine();	// (a full row: start below it)
 		var cursor = display.GetCursor();
 		prompt = display.GetRowText(cursor.row).Substring(0, cursor.col);
 		startPos = LinearPos(cursor);

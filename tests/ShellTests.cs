@@ -50,4 +50,10 @@ public class ShellTests {
 		Assert.Empty(Shell.instance.console.keyBuffer);		// (queued, the next prompt looped on it)
 		Assert.EndsWith("]print 5\n5\n]", Player.Run("print 5\n"));
 	}
+
+	[Fact]
+	public void InputAfterAPromptFillingTheBottomRowStartsBelowIt() {
+		var screen = Player.Run("text.row = 0; x = input(\"p\" * 68)\nabc\nprint x\n");
+		Assert.EndsWith(new string('p', 68) + "\nabc\n]print x\nabc\n]", screen);
+	}
 }
