@@ -210,7 +210,7 @@ public static class Player {
 		protos.gameObject.SetActive(false);
 		dm.prototypes = new DisplayBase[6];
 		var obj = Child("Solid Color Display", protos);
-		obj.AddComponent<SpriteRenderer>();
+		obj.AddComponent<SpriteRenderer>().color = Color.black;	// (SolidColorDisplay's class default)
 		dm.prototypes[(int)DisplayManager.Mode.SolidColor] = obj.AddComponent<SolidColorDisplay>();
 		dm.prototypes[(int)DisplayManager.Mode.Text] = Child("Text Display", protos).AddComponent<TextDisplay>();
 		obj = Child("Pixel Display", protos);

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Holds the eight display layers (0 in front, 7 at the back), each off or showing one display
-/// cloned from the prototype of its mode.
+/// cloned from the prototype of its mode.  A layer keeps the display it made for each mode (hidden
+/// while another mode shows), so the scripts' maps of it (e.g. text, gfx) stay good across switches.
 /// </summary>
 public class DisplayManager : MonoBehaviour {
 	public static DisplayManager instance { get; private set; }
@@ -21,11 +22,13 @@ public class DisplayManager : MonoBehaviour {
 
 	Transform[] layers;
 	DisplayBase[] displays;
+	DisplayBase[,] made;	// made[layer, mode]
 
 	protected void Awake() {
 		instance = this;
 		layers = new Transform[8];
 		displays = new DisplayBase[8];
+		made = new DisplayBase[8, 6];
 		for (int i = 0; i < 8; i++) {
 			layers[i] = Instantiate(layerPrototype, transform);
 			layers[i].name = "Layer " + i;
@@ -50,12 +53,16 @@ public class DisplayManager : MonoBehaviour {
 	public void SetDisplayMode(int layerNum, Mode mode) {
 		var old = displays[layerNum];
 		if (old != null && old.GetMode() == mode) return;
-		if (old != null) Destroy(old.gameObject);
+		if (old != null) old.gameObject.SetActive(false);
 		displays[layerNum] = null;
 		if (mode == Mode.Off) return;
-		var disp = CreateDisplay(mode, layers[layerNum]);
-		disp.name = mode + " Display " + layerNum;
-		disp.SetLayer(layerNum);
+		var disp = made[layerNum, (int)mode];
+		if (disp == null) {
+			disp = made[layerNum, (int)mode] = CreateDisplay(mode, layers[layerNum]);
+			disp.name = mode + " Display " + layerNum;
+			disp.SetLayer(layerNum);
+		}
+		disp.gameObject.SetActive(true);
 		displays[layerNum] = disp;
 	}
 

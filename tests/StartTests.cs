@@ -98,7 +98,19 @@ public class StartTests {
 		var screen = Player.Run("display(7).mode = displayMode.solidColor; display(7).color = \"#FF0000\"\n" +
 			"print display(7).color; print display(7).mode; print display(0).mode\n");
 		Assert.Equal("#FF0000\n1\n0\n]", LastLines(screen, 4));
+		Assert.EndsWith("\n#000000FF\n]", Player.Run("display(6).mode = displayMode.solidColor; print display(6).color\n"));
 		Assert.IsType<global::SolidColorDisplay>(DisplayManager.instance.GetDisplay(7));
+	}
+
+	[Fact]
+	public void LayersKeepTheirDisplaysAcrossModeSwitches() {
+		// gfx and the console's text work again after their layers switch mode and back
+		var screen = Player.Run("display(5).mode = displayMode.sprite; display(5).mode = displayMode.tile; " +
+			"display(5).mode = displayMode.off; display(5).mode = displayMode.pixel\n" +
+			"gfx.setPixel 2,2,\"#FF0000\"; print display(5).pixel(2,2)\n" +
+			"display(3).mode = displayMode.pixel; display(3).mode = displayMode.text\nprint \"back\"\n");
+		Assert.Contains("\n#FF0000FF\n", screen);
+		Assert.EndsWith("\nback\n]", screen);
 	}
 
 	[Fact]
