@@ -8,9 +8,7 @@ using Xunit;
 // Boot options (issue 6): GRFON, bootOpts.grfon, the URL command and the small intrinsics.
 public class BootOptionsTests {
 	public BootOptionsTests() {
-		var usr = Path.Combine(Path.GetTempPath(), "bootopts-tests-usr");
-		Directory.CreateDirectory(usr);
-		PlayerPrefs.SetString("/usr path", usr);
+		Script.Usr("bootopts");
 	}
 
 	static string Serialize(GrfonNode node, bool compact = false) {

@@ -6,10 +6,7 @@ using Xunit;
 /// <summary>The code editor, through the booted program: keys go to it as the player types them.</summary>
 public class EditorTests {
 	public EditorTests() {
-		var usr = Path.Combine(Path.GetTempPath(), "editor-tests-usr");
-		Directory.CreateDirectory(usr);
-		File.WriteAllText(Path.Combine(usr, "prog.ms"), "print 1");
-		PlayerPrefs.SetString("/usr path", usr);
+		File.WriteAllText(Path.Combine(Script.Usr("editor"), "prog.ms"), "print 1");
 		Player.Boot();
 	}
 

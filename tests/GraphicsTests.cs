@@ -1,18 +1,5 @@
-using System;
 using UnityEngine;
 using Xunit;
-
-/// <summary>Runs script lines on a freshly booted program and reads back what they print.</summary>
-static class Script {
-	/// <summary>Boots, runs the lines, then prints expr's value and returns the row it printed.</summary>
-	public static string Print(string expr, params string[] lines) {
-		Player.Boot();
-		foreach (var line in lines) Player.Run(line + "\n");
-		Player.Run("r = " + expr + "\n");
-		var rows = Player.Run("print r\n").Split('\n');
-		return rows[Array.LastIndexOf(rows, "]print r") + 1];
-	}
-}
 
 public class GraphicsTests {
 	const string black = "gfx.clear \"#000000\"";

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using System.Threading;
 using Miniscript;
@@ -9,9 +8,7 @@ using Xunit;
 
 public class InputTests {
 	static void Boot() {
-		var usr = Path.Combine(Path.GetTempPath(), "input-tests-usr");
-		Directory.CreateDirectory(usr);
-		PlayerPrefs.SetString("/usr path", usr);
+		Script.Usr("input");
 		Player.Boot();
 	}
 

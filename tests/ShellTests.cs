@@ -5,11 +5,9 @@ using Xunit;
 
 /// <summary>The shell's commands and console, through the booted program.</summary>
 public class ShellTests {
-	readonly string usr = Path.Combine(Path.GetTempPath(), "shell-tests-usr");
+	readonly string usr = Script.Usr("shell");
 
 	public ShellTests() {
-		Directory.CreateDirectory(usr);
-		PlayerPrefs.SetString("/usr path", usr);
 		Player.Boot();
 	}
 

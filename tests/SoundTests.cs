@@ -11,9 +11,7 @@ using Xunit;
 
 public class SoundTests {
 	static void Boot() {
-		var usr = Path.Combine(Path.GetTempPath(), "sound-tests-usr");
-		Directory.CreateDirectory(usr);
-		PlayerPrefs.SetString("/usr path", usr);
+		Script.Usr("sound");
 		Player.Boot();
 	}
 

@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -6,9 +5,7 @@ using Xunit;
 // The start (issue 5): each job through the booted program, typing lines and reading the screen.
 public class StartTests {
 	public StartTests() {
-		var usr = Path.Combine(Path.GetTempPath(), "start-tests-usr");
-		Directory.CreateDirectory(usr);
-		UnityEngine.PlayerPrefs.SetString("/usr path", usr);
+		Script.Usr("start");
 		Player.Boot();
 	}
 
