@@ -23,14 +23,8 @@ public partial class MiniMicroAPI : MonoBehaviour {
 		};
 		keyModule["available"] = f.GetFunc();
 
-		// Like _getKey: waits until a key is in the buffer, then takes it.
-		f = Intrinsic.Create("");
-		f.code = (context, partialResult) => {
-			var con = (context.interpreter.hostData as Shell).console;
-			if (con.keyBuffer.Count == 0) return Intrinsic.Result.Waiting;
-			return new Intrinsic.Result(con.keyBuffer.Dequeue().ToString());
-		};
-		keyModule["get"] = f.GetFunc();
+		// get: the shell's _getKey (waits until a key is in the buffer, then takes it).
+		keyModule["get"] = Intrinsic.GetByName("_getKey").GetFunc();
 
 		f = Intrinsic.Create("");
 		f.code = (context, partialResult) => {
