@@ -23,7 +23,9 @@ public abstract class Disk : MonoBehaviour {
 	public List<string> ReadLines(string path) {
 		string text = ReadText(path);
 		if (text == null) return null;
-		return new List<string>(text.Replace("\r\n", "\n").Replace('\r', '\n').Split('\n'));
+		var lines = new List<string>(text.Replace("\r\n", "\n").Replace('\r', '\n').Split('\n'));
+		if (lines.Count > 1 && lines[lines.Count - 1] == "") lines.RemoveAt(lines.Count - 1);	// a final newline ends the last line
+		return lines;
 	}
 
 	public void WriteText(string path, string text) {

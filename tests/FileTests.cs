@@ -51,7 +51,7 @@ public class FileTests : IDisposable {
 
 	[Fact]
 	public void ReadLines() {
-		File.WriteAllText(Path.Combine(usr, "l.txt"), "one\r\ntwo\nthree");
+		File.WriteAllText(Path.Combine(usr, "l.txt"), "one\r\ntwo\nthree\n");
 		Boot();
 		Assert.Equal("[\"one\", \"two\", \"three\"]", Last(Player.Run("_fileReadLines(\"/usr/l.txt\")\n")));
 	}
@@ -88,6 +88,7 @@ public class FileTests : IDisposable {
 		Boot();
 		Player.Run("load \"prog\"\n");
 		Assert.Contains("prog ran", Player.Run("run\n"));
+		Assert.Equal("Unable to read nosuch.ms", Last(Player.Run("run \"nosuch\"\n")));
 		Player.Run("save \"copy.ms\"\n");
 		Assert.Equal("print \"prog ran\"", File.ReadAllText(Path.Combine(usr, "copy.ms")));
 		Player.Run("reset\n");

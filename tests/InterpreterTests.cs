@@ -134,9 +134,9 @@ print [x == null, x or 0, 7 / 2, 2 ^ 10, -2 ^ 2, 1e20]
 	}
 
 	[Fact]
-	public void NegativeZeroAndMapKeysInAnyOrder() {
-		Make("print [-0, 0 * -1]\nk = {}\nk[{\"a\": 1, \"b\": 2}] = 5\nprint k[{\"b\": 2, \"a\": 1}]").RunUntilDone();
+	public void NumbersPrintAsHeldAndMapKeysInAnyOrder() {
+		Make("print [-0, 0 * -1, 123456.7, 99999.99, 1/3, 0.1+0.2, 1e20, 1e-7]\nk = {}\nk[{\"a\": 1, \"b\": 2}] = 5\nprint k[{\"b\": 2, \"a\": 1}]").RunUntilDone();
 		Assert.Empty(errors);
-		Assert.Equal(new[] { "[0, 0]", "5" }, output);
+		Assert.Equal(new[] { "[0, 0, 123456.7, 99999.99, 0.333333, 0.3, 1E+20, 1E-07]", "5" }, output);
 	}
 }

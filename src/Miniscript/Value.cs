@@ -52,6 +52,7 @@ public class ValNumber : Value {
 
 	public override string ToString(TAC.Machine vm) {
 		if (value % 1 == 0 && Math.Abs(value) < 1e15) return (value == 0 ? 0 : value).ToString("0", CultureInfo.InvariantCulture);
+		if (Math.Abs(value) >= 1e-6 && Math.Abs(value) < 1e15) return value.ToString("0.######", CultureInfo.InvariantCulture);
 		return value.ToString("G6", CultureInfo.InvariantCulture);
 	}
 	public override double DoubleValue() { return value; }
