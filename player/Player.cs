@@ -18,6 +18,7 @@ public static class Player {
 	static bool inputEnded;			// no more input will come
 	static bool typed;				// something was typed since the screen was last printed
 	static double lastTypeTime;
+	static Dictionary<KeyCode, double> held = new Dictionary<KeyCode, double>();	// typed keys: until when each reads as held
 	static Stopwatch clock = Stopwatch.StartNew();
 
 	static StringBuilder incoming = new StringBuilder();	// from the standard input reader
@@ -33,8 +34,13 @@ public static class Player {
 		});
 		reader.IsBackground = true;
 		reader.Start();
+		System.Console.CancelKeyPress += (sender, e) => {	// the terminal's control-C is the control-C key
+			e.Cancel = true;
+			lock (incoming) incoming.Append('\x03');
+		};
 		Boot(args);
-		bool printed = false;
+		string shown = null, last = null;	// the screen last printed, and as last seen
+		double changed = 0;					// when the screen last changed
 		while (true) {
 			lock (incoming) {
 				pending += incoming.ToString();
@@ -43,14 +49,19 @@ public static class Player {
 			}
 			TypeNext();
 			StepPaced();
-			if (!WaitingForCommand()) continue;
-			bool done = inputEnded && pending.Length == 0;
-			if ((typed && pending.Length == 0) || (done && !printed)) {
-				System.Console.WriteLine(Screen());
+			string screen = Screen();
+			if (screen != last) { last = screen; changed = clock.Elapsed.TotalSeconds; }
+			bool waiting = WaitingForCommand(), done = inputEnded && pending.Length == 0;
+			// At the prompt, the screen shows once the typed lines are done; while a program runs,
+			// once it asks for input or stays unchanged for a moment.
+			bool show = waiting ? (typed && pending.Length == 0) || done
+				: pending.Length == 0 && (console.InputInProgress() || clock.Elapsed.TotalSeconds - changed > 0.5);
+			if (show && screen != shown) {
+				System.Console.WriteLine(screen);
+				shown = screen;
 				typed = false;
-				printed = true;
 			}
-			if (done) break;
+			if (waiting && done) break;
 		}
 	}
 
@@ -67,6 +78,7 @@ public static class Player {
 			.SetValue(null, all);
 		pending = "";
 		typed = false;
+		held.Clear();
 		Engine.Reset();
 		Engine.sceneBuilder = BuildScene;
 		BuildScene();
@@ -120,8 +132,13 @@ public static class Player {
 	/// <summary>
 	/// Types the next line of pending input (with its newline) if the console asks for input,
 	/// or if a program has run on without asking since a short pause; a control-C goes at once.
+	/// A typed key reads as held for a moment.
 	/// </summary>
 	static void TypeNext() {
+		double now = clock.Elapsed.TotalSeconds;
+		foreach (var k in new List<KeyCode>(held.Keys)) {
+			if (held[k] < now) { held.Remove(k); UnityEngine.Input.SetKey(k, false); }
+		}
 		if (pending.Length == 0) return;
 		string unit;
 		if (pending[0] == '\x03') {
@@ -140,6 +157,7 @@ public static class Player {
 			KeyCode k = c == '\n' ? KeyCode.Return : c == '\x03' ? (KeyCode)'c'
 				: c < 128 ? (KeyCode)char.ToLowerInvariant(c) : KeyCode.None;
 			Engine.QueueEvent(new Event { type = EventType.KeyDown, keyCode = k, character = c });
+			if (k != KeyCode.None) { UnityEngine.Input.SetKey(k, true); held[k] = now + 0.2; }
 		}
 		lastTypeTime = clock.Elapsed.TotalSeconds;
 		typed = true;

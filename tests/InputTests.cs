@@ -21,14 +21,26 @@ public class InputTests {
 	}
 
 	[Fact]
+	public void TypedKeyReadsAsHeld() {
+		Boot();
+		Assert.Contains("got a", Player.Run("while not key.pressed(\"a\"); yield; end while; print \"got\" + \" a\"\na\n", 3));
+	}
+
+	[Fact]
+	public void PressedTakesEveryKeyName() {
+		Boot();
+		Assert.Contains("all taken", Player.Run("for n in key.keyNames; key.pressed n; end for; print \"all\" + \" taken\"\n"));
+	}
+
+	[Fact]
 	public void KeyStateAxisAndMouse() {
 		Boot();
-		UnityEngine.Input.SetKey(KeyCode.A, true);
+		UnityEngine.Input.SetKey(KeyCode.RightShift, true);
 		UnityEngine.Input.SetAxis("Horizontal", 0.5f);
 		UnityEngine.Input.SetMouseButton(0, true);
 		UnityEngine.Input.mousePosition = new Vector3(512, 384, 0);
 		Player.Frames(2);
-		var screen = Player.Run("print \"P\" + key.pressed(\"a\") + key.pressed(\"b\") + (key.keyNames.indexOf(\"left shift\") != null) + \" \" + key.axis(\"Horizontal\") + \" \" + mouse.button + mouse.button(1) + \" \" + mouse.x + \",\" + mouse.y\n");
+		var screen = Player.Run("print \"P\" + key.pressed(\"right shift\") + key.pressed(\"up\") + (key.keyNames.indexOf(\"left shift\") != null) + \" \" + key.axis(\"Horizontal\") + \" \" + mouse.button + mouse.button(1) + \" \" + mouse.x + \",\" + mouse.y\n");
 		Assert.Contains("P101 0.5 10 480,320", screen);
 	}
 
