@@ -159,7 +159,7 @@ public static class Player {
 			Engine.QueueEvent(new Event { type = EventType.KeyDown, keyCode = k, character = c });
 			if (k != KeyCode.None) { UnityEngine.Input.SetKey(k, true); held[k] = now + 0.2; }
 		}
-		lastTypeTime = clock.Elapsed.TotalSeconds;
+		lastTypeTime = now;
 		typed = true;
 	}
 
