@@ -26,9 +26,9 @@ public static class Player {
 
 	public static void Main(string[] args) {
 		var reader = new Thread(() => {
-			int ch;
-			while ((ch = System.Console.In.Read()) >= 0) {
-				if (ch != '\r') lock (incoming) incoming.Append((char)ch);
+			string line;	// a line at a time: Enter ends a line in a terminal, as '\n' and "\r\n" do piped
+			while ((line = System.Console.In.ReadLine()) != null) {
+				lock (incoming) incoming.Append(line).Append('\n');
 			}
 			lock (incoming) incomingEnded = true;
 		});
