@@ -147,7 +147,6 @@ public static class Player {
 			bool asked = console != null && console.InputInProgress();
 			if (!asked && clock.Elapsed.TotalSeconds - lastTypeTime < 0.5) return;
 			int end = pending.IndexOfAny(new[] { '\n', '\x03' });
-			if (end < 0 && !inputEnded) return;		// (wait for the rest of the line)
 			if (end < 0) end = pending.Length;
 			else if (pending[end] == '\n') end++;
 			unit = pending.Substring(0, end);
