@@ -21,12 +21,14 @@ public static class FileDialogs
 
 		FileBrowser.Instance.OpenFilesAsync(
             (string[] paths) => {
-				// Exceptions thrown by onDone are swallowed so they never reach the file browser's
+				// Exceptions thrown by onDone are logged here, so they never reach the file browser's
 				// callback.
 				try {
 					// Multi-select is off, so at most one path is returned.
 					onDone(paths.Length == 0, paths.Length > 0 ? paths[0] : null);
-				} catch {}
+				} catch (Exception e) {
+					Debug.LogException(e);
+				}
             }, 
 			title, startingDirectory, "Untitled", false, new ExtensionFilter[] {filter});
 	}
@@ -38,7 +40,9 @@ public static class FileDialogs
 				try {
 					// Cancelled is true when no path came back, and the path is null then.
 					onDone(paths.Length == 0, paths.Length > 0 ? paths[0] : null);
-				} catch {}
+				} catch (Exception e) {
+					Debug.LogException(e);
+				}
 			}, false);
 	}
 
@@ -49,7 +53,9 @@ public static class FileDialogs
 				try {
 					// Cancelled here means a null or empty path.
 					onDone(string.IsNullOrEmpty(path), path);
-				} catch {}
+				} catch (Exception e) {
+					Debug.LogException(e);
+				}
             }, 
 			title, startingDirectory, defaultName, new string[] {extension});
 	}

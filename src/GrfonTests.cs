@@ -45,8 +45,8 @@ public class GrfonTests : MonoBehaviour
 			"baz: bamf\nfoo: bar\nlist zero\nlist one\nlist two"
 		);
 
-		Debug.Log("baz line number: {0}" + root["baz"].lineNum);
-		Debug.Log("list(1) number: {0}" + root[1].lineNum);
+		Debug.Log("baz line number: " + root["baz"].lineNum);
+		Debug.Log("list(1) number: " + root[1].lineNum);
 
 		Debug.Log("--------");
 		GrfonDeserializer deserializer = new GrfonDeserializer(new GrfonStringInput(@"

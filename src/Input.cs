@@ -142,7 +142,11 @@ public static class Input {
 	}
 
 	public static bool GetKey(string name) {
-		if (UnityEngine.Input.GetKey(name)) return true;
+		bool held;
+		// A name of ours that the engine lacks ("left control", "LeftControl") is looked up by its code.
+		try { held = UnityEngine.Input.GetKey(name); }
+		catch (ArgumentException) { held = UnityEngine.Input.GetKey(KeyCodeFromName(name)); }
+		if (held) return true;
 		if (screenKeyboard != null && screenKeyboard.IsPressedByName(name)) return true;
 		if (BluetoothSupport.instance == null) return false;
 		// An unknown name maps to KeyCode.None here.
@@ -151,14 +155,20 @@ public static class Input {
 	}
 
 	public static bool GetKeyDown(string name) {
-		if (UnityEngine.Input.GetKeyDown(name)) return true;
+		bool down;
+		try { down = UnityEngine.Input.GetKeyDown(name); }
+		catch (ArgumentException) { down = UnityEngine.Input.GetKeyDown(KeyCodeFromName(name)); }
+		if (down) return true;
 		if (BluetoothSupport.instance == null) return false;
 		KeyCode code = KeyCodeFromName(name);
 		return BluetoothSupport.instance.GetKeyDown(code);
 	}
 
 	public static bool GetKeyUp(string name) {
-		if (UnityEngine.Input.GetKeyUp(name)) return true;
+		bool up;
+		try { up = UnityEngine.Input.GetKeyUp(name); }
+		catch (ArgumentException) { up = UnityEngine.Input.GetKeyUp(KeyCodeFromName(name)); }
+		if (up) return true;
 		if (BluetoothSupport.instance == null) return false;
 		KeyCode code = KeyCodeFromName(name);
 		return BluetoothSupport.instance.GetKeyUp(code);

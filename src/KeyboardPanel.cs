@@ -94,6 +94,7 @@ public class VirtualKeyboard : MonoBehaviour
 		        keyValues = new ValList();
 		        keyValues.values.Add(layoutVal);
 		    }
+		    if (keyValues == null) continue;
 		    if (keyValues.values.Count > 4) {
 		        shell.PrintErrLine($"Warning: more than 4 key definitions found for key {keyName}", true);
 		    }

@@ -13,6 +13,7 @@ public class LayoutGroup3D : MonoBehaviour
 		// units.
 		float scale = transform.lossyScale.x;
 		float width = 0;
+		int count = 0;
 		for (int i = 0; i < transform.childCount; i++) {
 			var child = transform.GetChild(i);
 			// Inactive children are skipped and take no space.
@@ -20,9 +21,9 @@ public class LayoutGroup3D : MonoBehaviour
 			// Each active child needs a Collider on itself or below it, whose bounds set the
 			// child's width.
 			var senders = child.GetComponentInChildren<Collider>();
-			float w = senders.bounds.extents.x * child.localScale.x * 2 / scale;
+			float w = senders.bounds.extents.x * 2 / scale;
 			width += w;
-			if (i > 0) width += gap;
+			if (count++ > 0) width += gap;
 		}
 		// Starting at half the total width to the left centers the row. Widths 1 and 2 with gap
 		// 0.1 total 3.1, giving centers -1.05 and 0.55.
@@ -31,7 +32,7 @@ public class LayoutGroup3D : MonoBehaviour
 			var child = transform.GetChild(i);
 			if (!child.gameObject.active) continue;
 			var senders = child.GetComponentInChildren<Collider>();
-			float w = senders.bounds.extents.x * child.localScale.x * 2 / scale;
+			float w = senders.bounds.extents.x * 2 / scale;
 			Debug.Log($"{child.name} has width {w}; placing at {runningX} + {w / 2}");
 			// invertX mirrors every position, so the first child ends up on the right.
 			child.localPosition = new Vector3(runningX + w / 2, 0, 0) * (invertX ? -1 : 1);

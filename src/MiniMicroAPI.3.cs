@@ -341,9 +341,9 @@ public partial class MiniMicroAPI : MonoBehaviour {
 			var size = GetBinaryData(context, out data);
 			if (offset < 0) offset += size;
 			// A negative byte count means "to the end". With size 10 and offset 4, 6 bytes are
-			// decoded.
+			// decoded; a count past the end is cut to it.
 			if (bytes < 0) bytes = size - offset;
-			if (offset < 0 || bytes < 0) throw new IndexException();
+			if (offset < 0 || offset >= size || bytes < 0) throw new IndexException();
 			return new Intrinsic.Result(data.GetUTF8(offset, bytes));
 		};
 		rawDataClass["utf8"] = f.GetFunc();

@@ -98,7 +98,7 @@ public partial class MiniMicroAPI : MonoBehaviour {
 
                 // Any data that is not a map with a BinaryData handle, including a plain string or
                 // number, is sent as its text form.
-                if (www == null) www = UnityWebRequest.Put(targetString, data.ToString());
+                if (www == null) www = UnityWebRequest.Put(targetString, (data ?? ValString.empty).ToString());
 
                 if (context.GetLocal("headers") is ValMap headers)
                 {
@@ -157,7 +157,7 @@ public partial class MiniMicroAPI : MonoBehaviour {
                 {
                     // Non-map data is sent as a raw body: Put builds the upload handler from the
                     // string, and the method is then switched to POST.
-                    www = UnityWebRequest.Put(targetString, data.ToString());
+                    www = UnityWebRequest.Put(targetString, (data ?? ValString.empty).ToString());
                     www.method = "POST";
                 }
 
@@ -415,7 +415,7 @@ public partial class MiniMicroAPI : MonoBehaviour {
             // 2) lands at 2*64+3 = 131.
             imageHandle.texture2D.SetPixel(x, y, converted);
             imageHandle.texture2D.Apply();
-            if (imageHandle.pixels != null)
+            if (imageHandle.pixels != null && x >= 0 && y >= 0 && x < imageHandle.texture2D.width && y < imageHandle.texture2D.height)
             {
                 imageHandle.pixels[(y * imageHandle.texture2D.width + x)] = converted;
             }

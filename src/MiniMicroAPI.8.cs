@@ -37,15 +37,7 @@ public partial class MiniMicroAPI : MonoBehaviour {
 		f.AddParam("keyName", "space");
 		f.code = (context, partialResult) => {
 			string name = MiniscriptUtils.GetString(context.variables, "keyName", "space");
-			bool down;
-			try {
-				down = Input.GetKey(name);
-			} catch (ArgumentException) {	// a name of Input's own (as keyNames gives) that the engine lacks
-				KeyCode code = Input.KeyCodeFromName(name);
-				if (code == KeyCode.None) throw;
-				down = Input.GetKey(code);
-			}
-			return down ? Intrinsic.Result.True : Intrinsic.Result.False;
+			return Input.GetKey(name) ? Intrinsic.Result.True : Intrinsic.Result.False;
 		};
 		keyModule["pressed"] = f.GetFunc();
 

@@ -51,7 +51,7 @@ public class ScreenAdjuster : MonoBehaviour
 	[ContextMenu("Setup Full View")]
 	void SetupFullView()
 	{
-		mobileSupportCam.transform.parent.gameObject.SetActive(false);
+		if (mobileSupportCam != null) mobileSupportCam.transform.parent.gameObject.SetActive(false);
 		Camera.main.GetComponent<ScreenPanZoom>().enabled = false;
 		Camera.main.rect = new Rect(0, 0, 1, 1);
 	}
@@ -111,7 +111,7 @@ public class ScreenAdjuster : MonoBehaviour
 		Camera.main.pixelRect = pixelRect;
 
 		// For mobile support, move the main camera's rect up above the mobile camera's area
-		if (mobileSupportCam.gameObject.activeInHierarchy) {
+		if (mobileSupportCam != null && mobileSupportCam.gameObject.activeInHierarchy) {
 			var r = Camera.main.rect;
 			r.y = mobileSupportCam.rect.height;
 			Camera.main.rect = r;

@@ -237,9 +237,12 @@ public class Shell : MonoBehaviour {
 				usr2disk = gameObject.AddComponent<ZipDisk>();
 				try {
 					(usr2disk as ZipDisk).Open(usr2path);
-				} catch {}
+				} catch (Exception) {
+					startupErrors.Append("Error preparing disk at " + usr2path);
+					usr2disk = null;
+				}
 			}
-			diskMgr.Mount(usr2disk, 1);
+			if (usr2disk != null) diskMgr.Mount(usr2disk, 1);
 		}
 		
 		// Hide the 'loading' indicator now
@@ -262,7 +265,7 @@ public class Shell : MonoBehaviour {
         env["cmdLineArgs"] = cmdLineArgs;
         env["shell"] = ValString.empty;
         var device = new ValMap();
-        device["platform"] = new ValString("Linux");
+        device["platform"] = new ValString(Application.platform.ToString());
         var screen = new ValMap();
         screen["resolution"] = MiniscriptUtils.ToValue(
 			new Vector2(Screen.currentResolution.width, Screen.currentResolution.height));
@@ -560,7 +563,8 @@ public class Shell : MonoBehaviour {
 		interpreter.SetGlobalValue("_source", MiniscriptUtils.ToValue(messy_lines));
 		interpreter.SetGlobalValue("_sourceSaved", ValNumber.zero);
 		if (andToDisk) {
-			string path = interpreter.GetGlobalValue("_sourceFile").ToString();
+			string path = curPgmPath;
+			if (path == null) return false;
 			string error;
 			path = ResolvePath(path, out error);
 			if (path == null) {

@@ -79,6 +79,6 @@ public class SolidColorDisplay : DisplayBase {
 			rend.color = c;
 			return false;
 		}
-		return true;
+		return false;
 	}
 }

@@ -142,6 +142,7 @@ public class ToolbarMenu : MonoBehaviour
         {
             Destroy(item);
         }
+        items.Clear();
         gameObject.SetActive(false);
         background.SetActive(false);
     }

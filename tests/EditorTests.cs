@@ -44,6 +44,13 @@ public class EditorTests {
 	}
 
 	[Fact]
+	public void ANeverSavedProgramHasNoFileToSaveTo() {
+		Player.Run("edit\n");
+		Keys("", KeyCode.Escape);
+		Assert.False(Shell.instance.SaveEditorContents(true));
+	}
+
+	[Fact]
 	public void EditorColorsAreApplied() {
 		Player.Run("env.editorColors = {\"text\": \"#FF0000\"}\nedit\n");
 		Assert.Equal(Color.red, Editor.colors["text"]);

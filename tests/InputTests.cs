@@ -50,6 +50,9 @@ public class InputTests {
 		var bt = new GameObject("bt").AddComponent<BluetoothSupport>();
 		bt.DidBeginPress(KeyCode.B);
 		Assert.True(Input.GetKey(KeyCode.B) && Input.GetKeyDown(KeyCode.B) && Input.GetKey("b") && Input.anyKey);
+		bt.DidBeginPress(KeyCode.LeftControl);
+		Assert.True(Input.GetKey("left control") && Input.GetKey("LeftControl"));	// names of Input's own, not the engine's
+		bt.DidCancelPress(KeyCode.LeftControl);
 		Engine.Step();
 		Assert.False(Input.GetKeyDown(KeyCode.B));
 		Assert.True(Input.GetKey(KeyCode.B));
@@ -199,10 +202,15 @@ public class InputTests {
 		Engine.Reset();
 		var group = new GameObject("group");
 		var layout = group.AddComponent<LayoutGroup3D>();
+		var off = Child(group, "off");	// inactive: no width and no gap
+		off.AddComponent<BoxCollider>();
+		off.SetActive(false);
 		Child(group, "one").AddComponent<BoxCollider>().size = new Vector3(1, 1, 1);
-		Child(group, "two").AddComponent<BoxCollider>().size = new Vector3(2, 1, 1);
+		var two = Child(group, "two");
+		two.AddComponent<BoxCollider>();
+		two.transform.localScale = new Vector3(2, 1, 1);	// 2 wide through its scale
 		typeof(LayoutGroup3D).GetMethod("Adjust", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(layout, null);
-		Assert.Equal(-1.05f, group.transform.GetChild(0).localPosition.x, 4);
-		Assert.Equal(0.55f, group.transform.GetChild(1).localPosition.x, 4);
+		Assert.Equal(-1.05f, group.transform.GetChild(1).localPosition.x, 4);
+		Assert.Equal(0.55f, group.transform.GetChild(2).localPosition.x, 4);
 	}
 }

@@ -88,6 +88,8 @@ public class SoundTests {
 		Assert.Contains("T3hé", Player.Run("n = r.setUtf8(2, \"hé\"); print \"T\" + n + r.utf8(2, n)\n"));
 		Assert.Contains("N42", Player.Run("r.setByte 7, 42; print \"N\" + r.byte(-1)\n"));
 		Assert.Contains("Index", Player.Run("print r.byte(8)\n"));
+		Assert.EndsWith("(index out of range) [line 1]\n]", Player.Run("print r.utf8(9, 1)\n"));
+		Assert.EndsWith("(index out of range) [line 1]\n]", Player.Run("print (new RawData).utf8\n"));
 	}
 
 	// An HTTP server of our own; it answers by path and records what it was sent.

@@ -17,6 +17,7 @@ public class StartTests {
 	[Fact]
 	public void BootShowsThePrompt() {
 		Assert.Equal("]", Player.Screen());
+		Assert.EndsWith("\n" + UnityEngine.Application.platform + "\n]", Player.Run("print env.device.platform\n"));
 	}
 
 	[Fact]
@@ -96,6 +97,7 @@ public class StartTests {
 			"print display(7).color; print display(7).mode; print display(0).mode\n");
 		Assert.Equal("#FF0000\n1\n0\n]", LastLines(screen, 4));
 		Assert.EndsWith("\n#000000FF\n]", Player.Run("display(6).mode = displayMode.solidColor; print display(6).color\n"));
+		Assert.EndsWith("\n5\n]", Player.Run("display(6).foo = 5; print display(6).foo\n"));	// a key of the script's own is kept
 		Assert.IsType<global::SolidColorDisplay>(DisplayManager.instance.GetDisplay(7));
 	}
 

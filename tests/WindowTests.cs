@@ -99,6 +99,11 @@ public class WindowTests {
 		Screen.SetResolution(2048, 1129, false);	// 1.47, just under a half-integer, snaps to it
 		adjuster.UpdateLayout();
 		Assert.Equal(1.5f, adjuster.canvases[0].scaleFactor);
+
+		adjuster.mobileSupportCam = null;	// none assigned: the full view, without it
+		Screen.SetResolution(1024, 768, false);
+		adjuster.UpdateLayout();
+		Assert.Equal(1, adjuster.canvases[0].scaleFactor);
 	}
 
 	[Fact]

@@ -218,7 +218,10 @@ public class Application {
 		}
 	}
 	public static int targetFrameRate { get; set; } = -1;
+	public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer
+		: OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 }
+public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13 }
 
 public sealed class QualitySettings {
 	public static int vSyncCount { get; set; } = 1;
