@@ -141,12 +141,15 @@ public static class Input {
 			BluetoothSupport.instance != null && BluetoothSupport.instance.GetKeyUp(keyCode);
 	}
 
+	// The engine's key state by name; a name of ours that the engine lacks ("left control",
+	// "LeftControl") is looked up by its code.
+	static bool EngineKey(string name, Func<string, bool> byName, Func<KeyCode, bool> byCode) {
+		try { return byName(name); }
+		catch (ArgumentException) { return byCode(KeyCodeFromName(name)); }
+	}
+
 	public static bool GetKey(string name) {
-		bool held;
-		// A name of ours that the engine lacks ("left control", "LeftControl") is looked up by its code.
-		try { held = UnityEngine.Input.GetKey(name); }
-		catch (ArgumentException) { held = UnityEngine.Input.GetKey(KeyCodeFromName(name)); }
-		if (held) return true;
+		if (EngineKey(name, UnityEngine.Input.GetKey, UnityEngine.Input.GetKey)) return true;
 		if (screenKeyboard != null && screenKeyboard.IsPressedByName(name)) return true;
 		if (BluetoothSupport.instance == null) return false;
 		// An unknown name maps to KeyCode.None here.
@@ -155,20 +158,14 @@ public static class Input {
 	}
 
 	public static bool GetKeyDown(string name) {
-		bool down;
-		try { down = UnityEngine.Input.GetKeyDown(name); }
-		catch (ArgumentException) { down = UnityEngine.Input.GetKeyDown(KeyCodeFromName(name)); }
-		if (down) return true;
+		if (EngineKey(name, UnityEngine.Input.GetKeyDown, UnityEngine.Input.GetKeyDown)) return true;
 		if (BluetoothSupport.instance == null) return false;
 		KeyCode code = KeyCodeFromName(name);
 		return BluetoothSupport.instance.GetKeyDown(code);
 	}
 
 	public static bool GetKeyUp(string name) {
-		bool up;
-		try { up = UnityEngine.Input.GetKeyUp(name); }
-		catch (ArgumentException) { up = UnityEngine.Input.GetKeyUp(KeyCodeFromName(name)); }
-		if (up) return true;
+		if (EngineKey(name, UnityEngine.Input.GetKeyUp, UnityEngine.Input.GetKeyUp)) return true;
 		if (BluetoothSupport.instance == null) return false;
 		KeyCode code = KeyCodeFromName(name);
 		return BluetoothSupport.instance.GetKeyUp(code);
