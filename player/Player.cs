@@ -145,7 +145,7 @@ public static class Player {
 			unit = "\x03";
 		} else {
 			bool asked = console != null && console.InputInProgress();
-			if (!asked && clock.Elapsed.TotalSeconds - lastTypeTime < 0.5) return;
+			if (!asked && now - lastTypeTime < 0.5) return;
 			int end = pending.IndexOfAny(new[] { '\n', '\x03' });
 			if (end < 0) end = pending.Length;
 			else if (pending[end] == '\n') end++;
