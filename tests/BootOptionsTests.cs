@@ -5,7 +5,7 @@ using Miniscript;
 using UnityEngine;
 using Xunit;
 
-// Boot options (issue 6): GRFON, bootOpts.grfon, the URL command and the small intrinsics.
+// Boot options: GRFON, bootOpts.grfon, the URL command and the small intrinsics.
 public class BootOptionsTests {
 	public BootOptionsTests() {
 		Script.Usr("bootopts");

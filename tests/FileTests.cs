@@ -3,7 +3,7 @@ using System;
 using System.IO;
 using Xunit;
 
-/// Disks and files (issue 7), through the booted program on a /usr of our making.
+/// Disks and files, through the booted program on a /usr of our making.
 public class FileTests : IDisposable {
 	readonly string dir = Path.Combine(Path.GetTempPath(), "filetests-" + Guid.NewGuid().ToString("N"));
 	readonly string usr;

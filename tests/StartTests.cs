@@ -2,7 +2,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// The start (issue 5): each job through the booted program, typing lines and reading the screen.
+// The start: each job through the booted program, typing lines and reading the screen.
 public class StartTests {
 	public StartTests() {
 		Script.Usr("start");
