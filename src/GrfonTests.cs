@@ -88,14 +88,14 @@ public class GrfonTests : MonoBehaviour
 
 	private void Dump(GrfonBufferOutput buffer, bool includeLineNumbers=true)
 	{
-		int num = 0;
+		int lineNum = 0;
 		foreach (string line in buffer.Lines)
 		{
 			string lineNumText = "";
 			// Zero-padded to three digits, so line 7 prints as "007  ".
-			if (includeLineNumbers) lineNumText = $"{num:000}  ";
+			if (includeLineNumbers) lineNumText = $"{lineNum:000}  ";
 			Debug.Log(lineNumText + line);
-			num++;
+			lineNum++;
 		}
 	}
 
