@@ -107,8 +107,7 @@ public class ScreenAdjuster : MonoBehaviour
 
 		gameSize *= scaleFactor;
 		// Centres the console; any leftover space is split evenly on both sides.
-		Rect pixelRect = new Rect(resolution.x/2 - gameSize.x/2, height/2 - gameSize.y/2, gameSize.x, gameSize.y);
-		Camera.main.pixelRect = pixelRect;
+		Camera.main.pixelRect = new Rect(resolution.x/2 - gameSize.x/2, height/2 - gameSize.y/2, gameSize.x, gameSize.y);
 
 		// For mobile support, move the main camera's rect up above the mobile camera's area
 		if (mobileSupportCam != null && mobileSupportCam.gameObject.activeInHierarchy) {
