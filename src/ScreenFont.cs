@@ -118,7 +118,7 @@ public class ScreenFont : MonoBehaviour
 		// The pivot is at the bottom-left and there are 100 pixels per unit. The call reads from
 		// the texture, so the texture must be readable.
 		outSprite = Sprite.Create(fontTexture, r, Vector2.zero,
-			(float)100, 0, SpriteMeshType.FullRect, Vector4.zero);
+			100, 0, SpriteMeshType.FullRect, Vector4.zero);
 
 		// Because the sprite is cached, each code is only created once for as long as this
 		// component exists.

@@ -208,7 +208,7 @@ public class SoundSupport : MonoBehaviour {
 			if (mixMap == null) continue;
 			// Mix keys are sound maps and values are their levels; nested levels multiply, e.g.
 			// 0.5 inside 0.5 gives 0.25.
-			float level = (float)mixes.map[v].FloatValue();
+			float level = mixes.map[v].FloatValue();
 			GatherDefs(defs, mixMap, levelFactor * level);
 		}
 	}

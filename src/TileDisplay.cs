@@ -256,12 +256,12 @@ public class TileDisplay : DisplayBase {
 				Vector3 pos = transform.localPosition;
 				// Script units are pixels and world units are 1/100 of them, so scrollX 100 moves
 				// the layer 1 unit left.
-				pos.x = -0.01f * (float)value.FloatValue(); // NOTE: negative because we're scrolling the background
+				pos.x = -0.01f * value.FloatValue(); // NOTE: negative because we're scrolling the background
 				transform.localPosition = pos;
 				return false;
 			case "scrollY":
 				pos = transform.localPosition;
-				pos.y = -0.01f * (float)value.FloatValue(); // NOTE: negative because we're scrolling the background
+				pos.y = -0.01f * value.FloatValue(); // NOTE: negative because we're scrolling the background
 				transform.localPosition = pos;
 				return false;
 			case "mode":
