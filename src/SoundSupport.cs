@@ -251,7 +251,7 @@ public class SoundSupport : MonoBehaviour {
 		int offset = 0;
 		// Unity may call the reader several times in chunks; offset carries the absolute sample
 		// position across calls.
-		var ac = AudioClip.Create("CustomSound", maxSamples, 1, sampleRate, false, data => {
+		return AudioClip.Create("CustomSound", maxSamples, 1, sampleRate, false, data => {
 			for (int i = 0; i < data.Length; i++) {
 				float time = (float)(offset + i) / sampleRate;
 				float sum = 0;
@@ -260,8 +260,6 @@ public class SoundSupport : MonoBehaviour {
 			}
 			offset += data.Length;
 		});
-		
-		return ac;
 	}
 
 	class Def {
