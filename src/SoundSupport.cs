@@ -327,10 +327,9 @@ public class SoundSupport : MonoBehaviour {
 	}
 	static public List<float> SineWave(int sampleCount) {
 		var result = new List<float>(sampleCount);
-		// Despite the name this is radians per full cycle; dividing by sampleCount gives the
-		// per-sample step.
-		float radPerSample = Mathf.PI * 2;
-		for (int i=0; i<sampleCount; i++) result.Add(Mathf.Sin(radPerSample * i / sampleCount));
+		// Dividing by sampleCount gives the per-sample step.
+		float radPerCycle = Mathf.PI * 2;
+		for (int i=0; i<sampleCount; i++) result.Add(Mathf.Sin(radPerCycle * i / sampleCount));
 		return result;
 	}
 	static public List<float> NoiseWave(int sampleCount, int seed=42) {
