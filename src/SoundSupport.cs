@@ -208,7 +208,7 @@ public class SoundSupport : MonoBehaviour {
 			if (mixMap == null) continue;
 			// Mix keys are sound maps and values are their levels; nested levels multiply, e.g.
 			// 0.5 inside 0.5 gives 0.25.
-			float level = (float)mixes.map[v].FloatValue();
+			float level = mixes.map[v].FloatValue();
 			GatherDefs(defs, mixMap, levelFactor * level);
 		}
 	}
@@ -251,7 +251,7 @@ public class SoundSupport : MonoBehaviour {
 		int offset = 0;
 		// Unity may call the reader several times in chunks; offset carries the absolute sample
 		// position across calls.
-		var ac = AudioClip.Create("CustomSound", maxSamples, 1, sampleRate, false, data => {
+		return AudioClip.Create("CustomSound", maxSamples, 1, sampleRate, false, data => {
 			for (int i = 0; i < data.Length; i++) {
 				float time = (float)(offset + i) / sampleRate;
 				float sum = 0;
@@ -260,8 +260,6 @@ public class SoundSupport : MonoBehaviour {
 			}
 			offset += data.Length;
 		});
-		
-		return ac;
 	}
 
 	class Def {
@@ -329,10 +327,9 @@ public class SoundSupport : MonoBehaviour {
 	}
 	static public List<float> SineWave(int sampleCount) {
 		var result = new List<float>(sampleCount);
-		// Despite the name this is radians per full cycle; dividing by sampleCount gives the
-		// per-sample step.
-		float radPerSample = Mathf.PI * 2;
-		for (int i=0; i<sampleCount; i++) result.Add(Mathf.Sin(radPerSample * i / sampleCount));
+		// Dividing by sampleCount gives the per-sample step.
+		float radPerCycle = Mathf.PI * 2;
+		for (int i=0; i<sampleCount; i++) result.Add(Mathf.Sin(radPerCycle * i / sampleCount));
 		return result;
 	}
 	static public List<float> NoiseWave(int sampleCount, int seed=42) {
