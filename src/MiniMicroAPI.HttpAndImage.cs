@@ -440,7 +440,7 @@ public partial class MiniMicroAPI : MonoBehaviour {
             // so later edits to the result also change the original.
             if (left <= 0 && bottom <= 0 && width >= imageHandle.texture2D.width && height >= imageHandle.texture2D.height)
                 return new Intrinsic.Result(self);
-            var section = TextureUtils.Subsection(((ImageHandle)handleWrapper.content).texture2D, left, bottom, width, height);
+            var section = TextureUtils.Subsection(imageHandle.texture2D, left, bottom, width, height);
             if (section == null) return Intrinsic.Result.Null;
             section.filterMode = FilterMode.Point;
             return new Intrinsic.Result(TextureToImage(section), true);
