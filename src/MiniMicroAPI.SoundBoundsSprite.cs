@@ -573,14 +573,14 @@ public partial class MiniMicroAPI : MonoBehaviour
             return;
         }
 
-        var outputFile = FileUtils.GetFileName(path);
+        var fileName = FileUtils.GetFileName(path);
 		
 		try {
 			// The host file is read by bare name from the working directory and written to the
 			// resolved disk path.
-			var savedata = File.ReadAllBytes(outputFile);
+			var savedata = File.ReadAllBytes(fileName);
 			d.WriteBinary(path, savedata);
-			shell.PrintLine(outputFile + " imported from " + outputFile, true);
+			shell.PrintLine(fileName + " imported from " + fileName, true);
 		} catch (Exception e) {
 			shell.PrintLine("Error saving data: " + e, true);
 		}
