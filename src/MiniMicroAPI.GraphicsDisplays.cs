@@ -276,8 +276,8 @@ public partial class MiniMicroAPI : MonoBehaviour {
 			// A missing image, or one without a valid image handle, is quietly skipped rather than
 			// raising an error.
 			if (image == null) return Intrinsic.Result.Null;
-			var imageMap = image.Lookup(_handle) as ValWrapper;
-			if (imageMap == null || !(imageMap.content is ImageHandle)) return Intrinsic.Result.Null;
+			var handleWrapper = image.Lookup(_handle) as ValWrapper;
+			if (handleWrapper == null || !(handleWrapper.content is ImageHandle)) return Intrinsic.Result.Null;
 
 			var dest = new Rect(MiniscriptUtils.GetInt(context.variables, "left", 0),
 								MiniscriptUtils.GetInt(context.variables, "bottom", 0),
@@ -288,7 +288,7 @@ public partial class MiniMicroAPI : MonoBehaviour {
 								MiniscriptUtils.GetInt(context.variables, "srcWidth", -1),
 								MiniscriptUtils.GetInt(context.variables, "srcHeight", -1));
 			var tint = ColorUtils.ToColor(MiniscriptUtils.GetString(context.variables, "tint", "#FFFFFF"));
-			var handle = imageMap.content as ImageHandle;
+			var handle = handleWrapper.content as ImageHandle;
 			// Zero-sized textures are skipped before the sizes are defaulted, so the source
 			// rectangle never ends up 0 wide.
 			if (handle.texture2D.width <= 0 || handle.texture2D.height <= 0) return Intrinsic.Result.Null;	// can't/don't draw empty images

@@ -402,8 +402,8 @@ public partial class MiniMicroAPI : MonoBehaviour {
 			Vector2d endB1 = MiniscriptUtils.GetVector2(context.variables, "endB1", new Vector2d());
 			Vector2d endA2 = MiniscriptUtils.GetVector2(context.variables, "endA2", new Vector2d());
 			Vector2d endB2 = MiniscriptUtils.GetVector2(context.variables, "endB2", new Vector2d());
-			bool i = MathUtils.LineSegmentsIntersect(endA1, endB1, endA2, endB2);
-			if (i) return Intrinsic.Result.True;
+			bool intersects = MathUtils.LineSegmentsIntersect(endA1, endB1, endA2, endB2);
+			if (intersects) return Intrinsic.Result.True;
 			return Intrinsic.Result.False;
 		};
 
