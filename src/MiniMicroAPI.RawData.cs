@@ -249,7 +249,7 @@ public partial class MiniMicroAPI : MonoBehaviour {
 			var size = GetBinaryData(context, out data);
 			if (offset < 0) offset += size;
 			if (offset < 0 || offset+4 > size) throw new IndexException();
-			return new Intrinsic.Result((int)data.GetInt32(offset));
+			return new Intrinsic.Result(data.GetInt32(offset));
 		};
 		rawDataClass["int"] = f.GetFunc();
 
