@@ -84,9 +84,9 @@ public class VirtualKeyboard : MonoBehaviour
 	public void ApplyLayout(Miniscript.ValMap layout, Shell shell)
 	{
 		foreach (KeyValuePair<string, VirtualKeyboardKey> pair in keys) {
-			string keyName = pair.Key;
-			if (!layout.ContainsKey(keyName)) continue;
-			var layoutVal = layout.Lookup(new ValString(keyName));
+			string keyId = pair.Key;
+			if (!layout.ContainsKey(keyId)) continue;
+			var layoutVal = layout.Lookup(new ValString(keyId));
 			var keyValues = layoutVal as ValList;
 		    // A single map is accepted as shorthand for a one-entry list, so a key may be given
 		    // just its plain definition.
@@ -96,7 +96,7 @@ public class VirtualKeyboard : MonoBehaviour
 		    }
 		    if (keyValues == null) continue;
 		    if (keyValues.values.Count > 4) {
-		        shell.PrintErrLine($"Warning: more than 4 key definitions found for key {keyName}", true);
+		        shell.PrintErrLine($"Warning: more than 4 key definitions found for key {keyId}", true);
 		    }
 		    
 		    ValMap keyValue = null;
