@@ -20,8 +20,8 @@ public class LayoutGroup3D : MonoBehaviour
 			if (!child.gameObject.active) continue;
 			// Each active child needs a Collider on itself or below it, whose bounds set the
 			// child's width.
-			var senders = child.GetComponentInChildren<Collider>();
-			float w = senders.bounds.extents.x * 2 / scale;
+			var childCollider = child.GetComponentInChildren<Collider>();
+			float w = childCollider.bounds.extents.x * 2 / scale;
 			width += w;
 			if (count++ > 0) width += gap;
 		}
@@ -31,8 +31,8 @@ public class LayoutGroup3D : MonoBehaviour
 		for (int i = 0; i < transform.childCount; i++) {
 			var child = transform.GetChild(i);
 			if (!child.gameObject.active) continue;
-			var senders = child.GetComponentInChildren<Collider>();
-			float w = senders.bounds.extents.x * 2 / scale;
+			var childCollider = child.GetComponentInChildren<Collider>();
+			float w = childCollider.bounds.extents.x * 2 / scale;
 			Debug.Log($"{child.name} has width {w}; placing at {runningX} + {w / 2}");
 			// invertX mirrors every position, so the first child ends up on the right.
 			child.localPosition = new Vector3(runningX + w / 2, 0, 0) * (invertX ? -1 : 1);
