@@ -331,14 +331,14 @@ public class Shell : MonoBehaviour {
 		startupErrors = null;
 		
 		// Honor any command given as a URL query parameter
-		string csFile = null;
+		string queryCmd = null;
 		var pars = URLParameters.GetSearchParameters();
 		if (pars.ContainsKey("cmd") && allowQueryCmd) {
-			csFile = System.Uri.UnescapeDataString(pars["cmd"]);
+			queryCmd = System.Uri.UnescapeDataString(pars["cmd"]);
 		}
-		if (!string.IsNullOrEmpty(csFile)) {
-			PrintLine("]" + csFile);
-			interpreter.REPL(csFile, 60);
+		if (!string.IsNullOrEmpty(queryCmd)) {
+			PrintLine("]" + queryCmd);
+			interpreter.REPL(queryCmd, 60);
 		} else if (FileUtils.disks.ContainsKey("usr") && FileUtils.disks["usr"] != null) {
 			var srcStartup = FileUtils.disks["usr"].ReadText("startup.ms");
 			if (!string.IsNullOrEmpty(srcStartup)) {
@@ -448,17 +448,17 @@ public class Shell : MonoBehaviour {
 			}
 			textDisplay.Print(locStr + "\n");
 		}
-		var savedVars = interpreter.vm;
+		var savedVM = interpreter.vm;
 		interpreter.Reset("");
 		interpreter.REPL("");
 		CreateVersionMap();
-		interpreter.vm.globalContext.variables = savedVars.globalContext.variables;
-		interpreter.vm.listType = savedVars.listType;
-		interpreter.vm.mapType = savedVars.mapType;
-		interpreter.vm.numberType = savedVars.numberType;
-		interpreter.vm.stringType = savedVars.stringType;
-		interpreter.vm.versionMap = savedVars.versionMap;
-		savedVars = null;
+		interpreter.vm.globalContext.variables = savedVM.globalContext.variables;
+		interpreter.vm.listType = savedVM.listType;
+		interpreter.vm.mapType = savedVM.mapType;
+		interpreter.vm.numberType = savedVM.numberType;
+		interpreter.vm.stringType = savedVM.stringType;
+		interpreter.vm.versionMap = savedVM.versionMap;
+		savedVM = null;
 		interpreter.vm.globalContext.variables.SetElem(_stackAtBreak, stackList);
 		doLaunchShell = false;
 		isRunningShell = false;
@@ -937,8 +937,8 @@ public class Shell : MonoBehaviour {
 			if (!isShell) doLaunchShell = true;
 			return;
 		}
-		var stack = interpreter.vm.globalContext.variables;
-		stack.map.Remove(_stackAtBreak);
+		var globals = interpreter.vm.globalContext.variables;
+		globals.map.Remove(_stackAtBreak);
 		Miniscript.TAC.Machine saveVM = interpreter.vm;
 		stackAtLastErr = null;
 
@@ -950,7 +950,7 @@ public class Shell : MonoBehaviour {
 			// (keep going; partial code might compile and run OK)
 		}
 		if (interpreter.vm == null) interpreter.REPL("", 0);
-		interpreter.vm.globalContext.variables = stack;
+		interpreter.vm.globalContext.variables = globals;
 		interpreter.vm.listType = saveVM.listType;
 		interpreter.vm.mapType = saveVM.mapType;
 		interpreter.vm.numberType = saveVM.numberType;
