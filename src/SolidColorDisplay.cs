@@ -75,8 +75,7 @@ public class SolidColorDisplay : DisplayBase {
 		if (key == "color") {
 			// Returning false lets the normal map assignment also store the value, so later reads
 			// of "color" see what was assigned.
-			Color32 c = ColorUtils.ToColor32(value.ToString());
-			rend.color = c;
+			rend.color = ColorUtils.ToColor32(value.ToString());
 			return false;
 		}
 		return false;
