@@ -63,10 +63,10 @@ public class Input {
 			foreach (KeyCode k in Enum.GetValues(typeof(KeyCode))) {
 				int v = (int)k;
 				if (v > 32 && v < 127) names[((char)v).ToString()] = k;
-				else if (k >= KeyCode.Keypad0 && k <= KeyCode.Keypad9) names["[" + (v - 256) + "]"] = k;
-				else if (k >= KeyCode.F1 && k <= KeyCode.F15) names["f" + (v - 281)] = k;
-				else if (k >= KeyCode.Mouse0 && k <= KeyCode.Mouse6) names["mouse " + (v - 323)] = k;
-				else if (k >= KeyCode.JoystickButton0) names["joystick button " + (v - 330)] = k;
+				else if (k >= KeyCode.Keypad0 && k <= KeyCode.Keypad9) names["[" + (k - KeyCode.Keypad0) + "]"] = k;
+				else if (k >= KeyCode.F1 && k <= KeyCode.F15) names["f" + (k - KeyCode.F1 + 1)] = k;
+				else if (k >= KeyCode.Mouse0 && k <= KeyCode.Mouse6) names["mouse " + (k - KeyCode.Mouse0)] = k;
+				else if (k >= KeyCode.JoystickButton0) names["joystick button " + (k - KeyCode.JoystickButton0)] = k;
 			}
 			foreach (var w in Words.Split(',')) names[w.Substring(0, w.IndexOf(':'))] = (KeyCode)int.Parse(w.Substring(w.IndexOf(':') + 1));
 		}
