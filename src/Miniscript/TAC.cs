@@ -419,11 +419,11 @@ public static class TAC {
 				}
 				if ((op == Line.Op.Times || op == Line.Op.Divide) && b is ValNumber n) {
 					double times = op == Line.Op.Times ? n.value : 1 / n.value;
-					var sb2 = new StringBuilder();
-					for (int i = 0; i < (int)times; i++) sb2.Append(s.value);
+					var repeated = new StringBuilder();
+					for (int i = 0; i < (int)times; i++) repeated.Append(s.value);
 					int extra = (int)(s.value.Length * (times - Math.Floor(times)));
-					if (times > 0 && extra > 0) sb2.Append(s.value, 0, extra);
-					return new ValString(sb2.ToString());
+					if (times > 0 && extra > 0) repeated.Append(s.value, 0, extra);
+					return new ValString(repeated.ToString());
 				}
 			} else if (a is ValList la) {
 				if (op == Line.Op.Plus && b is ValList lb) return new ValList(la.values.Concat(lb.values).ToList());
