@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using Random = System.Random;
-using Object = System.Object;
 
 
 namespace Miniscript {
