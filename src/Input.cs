@@ -145,7 +145,7 @@ public static class Input {
 	// "LeftControl") is looked up by its code.
 	static bool EngineKey(string name, Func<string, bool> byName, Func<KeyCode, bool> byCode) {
 		try { return byName(name); }
-		catch (ArgumentException) { return byCode(KeyCodeFromName(name)); }
+		catch (ArgumentException) when (KeyCodeFromName(name) != KeyCode.None) { return byCode(KeyCodeFromName(name)); }
 	}
 
 	public static bool GetKey(string name) {

@@ -30,6 +30,7 @@ public class InputTests {
 	public void PressedTakesEveryKeyName() {
 		Boot();
 		Assert.Contains("all taken", Player.Run("for n in key.keyNames; key.pressed n; end for; print \"all\" + \" taken\"\n"));
+		Assert.Contains("is unknown", Player.Run("key.pressed \"nosuch\"\n"));
 	}
 
 	[Fact]
